@@ -524,7 +524,7 @@ public class SimulationModule : MonoBehaviour, IModule
             savePos.y += addY;
 
             cam.follow_LookPosition = walker.position + dire.normalized * lookAtDistance;
-            cam.follow_Position = this.savePos;
+            cam.follow_Position = savePos;
 
             lSavePosition = walker_camera.position;
             // While scrubbing, a smooth factor of 1 lets the camera keep up with jumps of the

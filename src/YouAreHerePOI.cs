@@ -86,7 +86,7 @@ public class YouAreHerePOI : MonoBehaviour, IModule
 
     public void UpdateLanguage()
     {
-        Material mat = transform.GetComponent<MeshRenderer>().material;
+        Material mat = transform.GetComponentInChildren<MeshRenderer>().material;
         Style.ApplyOnMat(Style.GetStyle("YouAreHere"), ref mat);
     }
 }

@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Positions along a polyline by fraction of its length (0 at the first point, 1 at the last).
+/// </summary>
+public class TrackUtils
+{
+    #region Variable
+
+    /// <summary>
+    /// The polyline's points.
+    /// </summary>
+    public Vector3[] track;
+
+    /// <summary>
+    /// Cumulative length at the end of each segment: points (0,0,0), (3,0,0), (3,4,0) give [3, 7].
+    /// </summary>
+    private List<float> mSegLengths = new List<float>();
+
+    /// <summary>
+    /// The polyline's length in world units.
+    /// </summary>
+    public float TotalLength { get; private set; }
+    #endregion
+
+    #region Constructor
+
+    public TrackUtils(Vector3[] pTrack)
+    {
+        track = pTrack ?? new Vector3[0];
+        float lTotal = 0f;
+        for (int i = 1; i < track.Length; i++)
+        {
+            lTotal += (track[i] - track[i - 1]).magnitude;
+            mSegLengths.Add(lTotal);
+        }
+        TotalLength = lTotal;
+    }
+    #endregion
+
+    #region publicFunction
+
+    /// <summary>
+    /// The point at that fraction of the length and the direction of its segment. A fraction
+    /// outside 0..1 gives the end it passed. With lengths [3, 7] and 0.5, the distance is 3.5:
+    /// segment 1, an eighth of the way along it.
+    /// </summary>
+    public Vector3 GetPosOnTrack(float pFrac, out Vector3 pDirection)
+    {
+        pDirection = Vector3.zero;
+        if (track.Length == 0)
+        {
+            return Vector3.zero;
+        }
+        if (track.Length == 1)
+        {
+            return track[0];
+        }
+
+        int lSeg = GetSeg(pFrac);
+        float lStart = lSeg > 0 ? mSegLengths[lSeg - 1] : 0f;
+        float lSegLength = mSegLengths[lSeg] - lStart;
+        // Lerp clamps, so a fraction past either end holds at that end.
+        float lLocal = lSegLength > 0f ? (pFrac * TotalLength - lStart) / lSegLength : 0f;
+
+        Vector3 lFrom = track[lSeg];
+        Vector3 lTo = track[lSeg + 1];
+        pDirection = (lTo - lFrom).normalized;
+        return Vector3.Lerp(lFrom, lTo, lLocal);
+    }
+
+    /// <summary>
+    /// The index of the first segment whose end reaches that fraction of the length (the
+    /// fraction clamped to 0..1); 0 when there is no segment.
+    /// </summary>
+    public int GetSeg(float pFrac)
+    {
+        if (mSegLengths.Count == 0)
+        {
+            return 0;
+        }
+        float lDistance = Mathf.Clamp(pFrac, 0f, 1f) * TotalLength;
+        int lSeg = 0;
+        while (lSeg < mSegLengths.Count - 1 && lDistance > mSegLengths[lSeg])
+        {
+            lSeg++;
+        }
+        return lSeg;
+    }
+    #endregion
+}
