@@ -11,6 +11,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -119,23 +120,25 @@ public class Player
     static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
     static void Settle() { EngineLoop.RunSeconds(cSettleSeconds); }
 
-    /// <summary>An active object by its path from the scene root ("(Clone)" left out), or by the
-    /// end of that path.</summary>
+    /// <summary>An active object by its path from the scene root ("(Clone)" left out, "[n]" for the
+    /// n-th of active siblings of the same name), or by the end of that path.</summary>
     static GameObject Find(string pPath)
     {
         foreach (var lRoot in EngineLoop.Roots())
             foreach (var lGo in lRoot.GetComponentsInChildren<Transform>())
-            {
-                string lFull = PathOf(lGo);
-                if (lFull == pPath || lFull.EndsWith("/" + pPath)) return lGo.gameObject;
-            }
+                foreach (string lFull in new[] { PathOf(lGo), Regex.Replace(PathOf(lGo), @"\[\d+\]", "") })
+                    if (lFull == pPath || lFull.EndsWith("/" + pPath)) return lGo.gameObject;
         throw new ArgumentException("No active object " + pPath);
     }
 
-    static string PathOf(Transform t)
+    static string PathOf(Transform t) { return t.parent == null ? NameOf(t) : PathOf(t.parent) + "/" + NameOf(t); }
+
+    static string NameOf(Transform t)
     {
         string lName = t.name.Replace("(Clone)", "");
-        return t.parent == null ? lName : PathOf(t.parent) + "/" + lName;
+        if (t.parent == null) return lName;
+        var lSame = t.parent.Cast<Transform>().Where(c => c.gameObject.activeSelf && c.name == t.name).ToList();
+        return lSame.Count > 1 ? lName + "[" + lSame.IndexOf(t) + "]" : lName;
     }
 
     static void Send<T>(string pPath, Action<T, PointerEventData> pSend) where T : class
@@ -160,7 +163,7 @@ public class Player
     static void Describe(Transform t, int pDepth, StringBuilder pText)
     {
         if (!t.gameObject.activeInHierarchy) return;
-        var lLine = new StringBuilder(new string(' ', pDepth * 2) + t.name.Replace("(Clone)", ""));
+        var lLine = new StringBuilder(new string(' ', pDepth * 2) + NameOf(t));
         foreach (var c in t.GetComponents<Component>())
         {
             switch (c)
