@@ -106,9 +106,9 @@ public class SimpleListMenu : MonoBehaviour, IMenu
     }
 
     /// <summary>
-    /// Saves the scroll position for this node, closes the items and destroys the list. The
-    /// destroy takes effect at the end of the frame, so a caller can still read the list after
-    /// this returns.
+    /// Saves the scroll position for this node, closes the items (not when the list is inactive, in
+    /// a hidden tab: they go with it) and destroys the list. The destroy takes effect at the end of
+    /// the frame, so a caller can still read the list after this returns.
     /// </summary>
     public virtual IEnumerator OnClose()
     {
@@ -121,7 +121,7 @@ public class SimpleListMenu : MonoBehaviour, IMenu
         List<Coroutine> lClosings = new List<Coroutine>();
         foreach (IMenu lItem in mCurrentItems.ToArray())
         {
-            if ((lItem as Object) != null)
+            if ((lItem as Object) != null && isActiveAndEnabled)
             {
                 lClosings.Add(StartCoroutine(lItem.OnClose()));
             }
