@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The contact column of a service: address, phone, mail, web site, spoken languages, payment
-/// methods. A line without data is hidden and the shown lines are stacked top-down.
+/// methods. A line without data is hidden and the shown lines are stacked top-down; with no line
+/// the whole bloc is hidden.
 /// View: an Image on this object (the bloc's background); children "Address", "Phone", "Mail",
 /// "Web", "Languages", "Payments", each with a child "Text" (Text) and any decoration (an icon).
 /// </summary>
@@ -113,6 +114,7 @@ public class InfosServiceBloc : MonoBehaviour
         {
             lSelf.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, lTop + cPadding);
         }
+        gameObject.SetActive(lTop > cPadding);
     }
     #endregion
 }

@@ -133,6 +133,9 @@ public static class Utils
             }
         }
         lTexture.Apply();
-        return Sprite.Create(lTexture, new Rect(0, 0, pSize, pSize), new Vector2(0.5f, 0.5f));
+        Sprite lSprite = Sprite.Create(lTexture, new Rect(0, 0, pSize, pSize), new Vector2(0.5f, 0.5f));
+        // Named after its text, so that a screen listing tells which code is shown.
+        lSprite.name = "QR " + pText;
+        return lSprite;
     }
 }
