@@ -175,6 +175,7 @@ public class Player
                 case Toggle x: lLine.Append(" toggle=" + (x.isOn ? "on" : "off")); break;
                 case Slider x: lLine.Append(" slider=" + x.value.ToString("0.00", CultureInfo.InvariantCulture)); break;
                 case Button x: lLine.Append(" [button]"); break;
+                case Kalkin.ShaderChart x: lLine.Append(" curve" + string.Concat(x.m_Positions.Select(p => string.Format(CultureInfo.InvariantCulture, " ({0:0.##} {1:0.##})", p.x, p.y)))); break;
             }
         }
         pText.AppendLine(lLine.ToString());
@@ -186,7 +187,9 @@ public class Player
         return string.Format(CultureInfo.InvariantCulture, "({0:0.##},{1:0.##},{2:0.##},{3:0.##})", c.r, c.g, c.b, c.a);
     }
 
-    /// <summary>The camera, the shown map objects with their mode, the walker.</summary>
+    /// <summary>The camera, the shown map objects with their mode (a track's parts below it: name,
+    /// place, colour, line), the "you are here" marker (its foot, turn and height on screen), the
+    /// walker.</summary>
     static string World()
     {
         var lText = new StringBuilder();
@@ -201,6 +204,19 @@ public class Player
             lText.AppendLine("shown " + lObject.Data.Url + " " + lObject.GetType().Name + " mode " + lObject.Mode
                              + (lApp.Disp3D.GetGroup(lObject) != null ? " group " + lApp.Disp3D.GetGroup(lObject) : "")
                              + " at " + V(lObject.GetBounds().center) + " screen " + (lScreen.z > 0 ? V((Vector2)lScreen) : "behind"));
+            if (lObject is Track)
+                foreach (Transform t in lObject.gameObject.GetComponentsInChildren<Transform>())
+                    lText.AppendLine("  part " + t.name.Replace("(Clone)", "") + " at " + V(t.position) + " screen " + V((Vector2)lCam.WorldToScreenPoint(t.position))
+                                     + (t.GetComponent<Renderer>() is Renderer r ? " color " + Colour(r.material.color) + (r.material.mainTexture != null ? " texture " + r.material.mainTexture.name : "") : "")
+                                     + (t.GetComponent<MeshFilter>() is MeshFilter m && m.sharedMesh != null ? " mesh " + m.sharedMesh.vertices.Length : "")
+                                     + (t.GetComponent<LineRenderer>() is LineRenderer l ? " line " + l.positionCount : ""));
+        }
+        if (BaseApplication.GetModule(out YouAreHerePOI lHere) && lHere.transform.childCount > 0)
+        {
+            Transform lMark = lHere.transform.GetChild(0);
+            Vector3 lFoot = lMark.TransformPoint(Vector3.down / 2), lFootScreen = lCam.WorldToScreenPoint(lFoot);
+            lText.AppendLine("here " + V(lFoot) + " rotation " + V(lHere.transform.eulerAngles) + " screen " + V((Vector2)lFootScreen)
+                             + " height " + (lCam.WorldToScreenPoint(lMark.TransformPoint(Vector3.up / 2)) - lFootScreen).magnitude.ToString("0", CultureInfo.InvariantCulture));
         }
         if (BaseApplication.GetModule(out SimulationModule lSimulation) && lSimulation.walker != null)
             lText.AppendLine("walker " + V(lSimulation.walker.position) + " screen " + V((Vector2)lCam.WorldToScreenPoint(lSimulation.walker.position)));

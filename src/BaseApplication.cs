@@ -6,8 +6,8 @@ using UnityEngine;
 /// <summary>
 /// The program's start once the scene is loaded: reads the configuration, creates the coordinate
 /// system, the world, the camera, the 3D display and the data with their map objects, lets the
-/// application build its menu (InitApp), creates and sets up the modules named in config.json,
-/// sets up the menu and the language, then runs StartApp. A released tap goes to the menu manager.
+/// application build its menu (InitApp), sets up the menu, creates and sets up the modules named in
+/// config.json, gives them the language, then runs StartApp. A released tap goes to the menu manager.
 /// </summary>
 public abstract class BaseApplication : MonoBehaviour
 {
@@ -94,9 +94,10 @@ public abstract class BaseApplication : MonoBehaviour
         InitApp();
         Style.ApplyDefault();
 
+        // The menu is laid out (its header moves it) before the modules place their objects in it.
+        MenuMgr.Setup();
         yield return StartCoroutine(CreateModules(lNodes));
 
-        MenuMgr.Setup();
         UpdateLanguage();
 
         yield return StartCoroutine(StartApp());
@@ -104,8 +105,9 @@ public abstract class BaseApplication : MonoBehaviour
     }
 
     /// <summary>
-    /// Each module of config.json on its own object under the menu manager's, set up as soon as it
-    /// is made, so that it is ready before its first Update.
+    /// Each module of config.json on its own object under the menu manager's (left at the world's
+    /// origin, where a module's 3D objects expect it), set up as soon as it is made, so that it is
+    /// ready before its first Update; GetModule finds it once it is set up.
     /// </summary>
     private IEnumerator CreateModules(List<DataNode> pNodes)
     {
@@ -119,10 +121,10 @@ public abstract class BaseApplication : MonoBehaviour
                 continue;
             }
             GameObject lObject = new GameObject(lName);
-            lObject.transform.SetParent(MenuMgr.transform, false);
+            lObject.transform.SetParent(MenuMgr.transform);
             IModule lModule = (IModule)lObject.AddComponent(lType);
-            mModules.Add(lModule);
             yield return StartCoroutine(lModule.Setup(pNodes));
+            mModules.Add(lModule);
         }
     }
 

@@ -383,6 +383,12 @@ public class CameraManager : MonoBehaviour
     private IEnumerator Moving(Vector3 pPos, Quaternion pRot, CamMode pMode, float pDuration, bool pAlignment)
     {
         mMoving = true;
+        if (pAlignment)
+        {
+            // The caller saves the pose it leaves right after this call (SimulationModule.FirstPlay):
+            // the camera starts moving on the next frame.
+            yield return null;
+        }
         Vector3 lStartPos = transform.position;
         Quaternion lStartRot = transform.rotation;
         float lTime = 0f;

@@ -90,13 +90,12 @@ namespace UnityEngine
             if (p != null && p.gameObject.mLive && !gameObject.mLive) gameObject.MakeLive();
             else if (!lWasActive && gameObject.activeInHierarchy) EngineLoop.OnHierarchyActivated(gameObject);
         }
+        /// <summary>A RectTransform keeps its anchoredPosition, as in Unity.</summary>
         internal void SetParentRaw(Transform p)
         {
-            Vector3 lLocal = localPosition;
             if (mParent != null) mParent.mChildren.Remove(this);
             mParent = p;
             if (p != null) p.mChildren.Add(this);
-            if (this is RectTransform) localPosition = lLocal;
         }
 
         public void SetAsFirstSibling() { if (mParent != null) { mParent.mChildren.Remove(this); mParent.mChildren.Insert(0, this); } }
