@@ -87,9 +87,9 @@ public class QuadTree {
 		//size of a child level
 		float size_node = size / Mathf.Pow(2, ident.Length - 1);
 		
-		float xc = rootAABB.center.x;
-		float yc = rootAABB.center.y;
-		float zc = rootAABB.center.z;
+		float xc = rootAABB.center.x*2;
+		float yc = rootAABB.center.y*2;
+		float zc = rootAABB.center.z*2;
 		
 	    
 	    //ignoring first char, find the bounding box center for node

@@ -698,7 +698,7 @@ public class Style
         lStyle.mInfos = pNode;
         // An array of refs registers the same Style instance under every name, so all of them
         // share one node.
-        if (pNode[cRefTag].Count > 1)
+        if (pNode[cRefTag].Count > 0)
         {
             for (int i = 0; i < pNode[cRefTag].Count; i++)
             {
