@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using SimpleJSON;
 using UnityEngine;
@@ -6,22 +5,15 @@ using UnityEngine;
 /// <summary>
 /// The terrain of the map: a grid of altitudes read from a file, shown as a mesh named "Terrain",
 /// and answering the raycasts and altitude queries itself from the grid (no collider).
-/// Configuration (config.json): "terrain": {"file": path under StreamingAssets, "summerColor" and
-/// "winterColor" optional "(r, g, b)"}. The file: {"columns": N, "rows": M, "cellSize": metres
-/// between grid points, "altitudes": [N * M altitudes in metres, row by row, row 0 the south edge,
-/// column 0 the west edge]}. The grid's south-west corner is world (0, 0, 0); x grows east, z north,
-/// y is the altitude times the coordinate system's Scale. Without a terrain file the ground is the
-/// flat plane at altitude 0.
+/// Configuration (config.json): "terrain": {"file": path under StreamingAssets}. The file:
+/// {"columns": N, "rows": M, "cellSize": metres between grid points, "altitudes": [N * M altitudes
+/// in metres, row by row, row 0 the south edge, column 0 the west edge]}. The grid's south-west
+/// corner is world (0, 0, 0); x grows east, z north, y is the altitude times the coordinate
+/// system's Scale.
 /// </summary>
 public class WorldManager
 {
     #region Variable
-
-    /// <summary>
-    /// Unity meshes index at most 65535 vertices with 16-bit indices; a larger grid is shown with
-    /// every n-th point (the raycasts still use the whole grid).
-    /// </summary>
-    private const int cMaxMeshVertices = 65000;
 
     private readonly float mScale;
     private int mColumns;
@@ -30,8 +22,8 @@ public class WorldManager
     private float[] mAltitudes;
     private float mMinAltitude;
     private float mMaxAltitude;
-    private Color mSummerColor = new Color(0.42f, 0.56f, 0.30f);
-    private Color mWinterColor = new Color(0.93f, 0.95f, 0.98f);
+    private readonly Color mSummerColor = new Color(0.42f, 0.56f, 0.30f);
+    private readonly Color mWinterColor = new Color(0.93f, 0.95f, 0.98f);
 
     /// <summary>
     /// The terrain's GameObject (named "Terrain"), which RaycastOnTerrain reports as hit.
@@ -44,22 +36,12 @@ public class WorldManager
     public int Mode { get; private set; }
 
     /// <summary>
-    /// True when an altitude grid was read; false when the ground is the flat plane at altitude 0.
-    /// </summary>
-    public bool HasGrid { get { return mAltitudes != null; } }
-
-    /// <summary>
-    /// The world box of the terrain (the grid's extent and its altitude range); a 1 km square at
-    /// altitude 0 around the origin when there is no grid.
+    /// The world box of the terrain (the grid's extent and its altitude range).
     /// </summary>
     public Bounds TerrainBounds
     {
         get
         {
-            if (!HasGrid)
-            {
-                return new Bounds(Vector3.zero, new Vector3(1000f * mScale, 0f, 1000f * mScale));
-            }
             Vector3 lMin = new Vector3(0f, mMinAltitude * mScale, 0f);
             Vector3 lMax = new Vector3((mColumns - 1) * mCellSize * mScale, mMaxAltitude * mScale, (mRows - 1) * mCellSize * mScale);
             return new Bounds((lMin + lMax) * 0.5f, lMax - lMin);
@@ -78,27 +60,7 @@ public class WorldManager
         ICoordinatesSystem lCoord = BaseApplication.GetInstance() != null ? BaseApplication.GetInstance().CoordSystem : null;
         mScale = lCoord != null ? lCoord.Scale : 1f;
 
-        JSONNode lConfig = ConfigurationManager.GetValue("terrain");
-        if (lConfig != null)
-        {
-            if (lConfig["summerColor"] != null)
-            {
-                mSummerColor = Utils.Str2Color(lConfig["summerColor"].Value);
-            }
-            if (lConfig["winterColor"] != null)
-            {
-                mWinterColor = Utils.Str2Color(lConfig["winterColor"].Value);
-            }
-            if (lConfig["file"] != null)
-            {
-                ReadTerrain(Path.Combine(Application.streamingAssetsPath, lConfig["file"].Value));
-            }
-        }
-        if (!HasGrid)
-        {
-            Debug.LogWarning("No terrain grid: the ground is the flat plane at altitude 0.");
-        }
-
+        ReadTerrain(Path.Combine(Application.streamingAssetsPath, ConfigurationManager.GetValue("terrain")["file"].Value));
         BuildTerrainObject();
         SetMode(2);
     }
@@ -139,8 +101,7 @@ public class WorldManager
         pHit = pRay.origin;
 
         float lDistance;
-        bool lHit = HasGrid ? MarchOnGrid(pRay, out lDistance) : HitFlatGround(pRay, out lDistance);
-        if (!lHit)
+        if (!MarchOnGrid(pRay, out lDistance))
         {
             return false;
         }
@@ -159,10 +120,6 @@ public class WorldManager
     /// </summary>
     public float[] GetTerrainAltitudeUnder(Vector3[] pPositions)
     {
-        if (pPositions == null)
-        {
-            return new float[0];
-        }
         float[] lResult = new float[pPositions.Length];
         for (int i = 0; i < pPositions.Length; i++)
         {
@@ -184,46 +141,17 @@ public class WorldManager
 
     private void ReadTerrain(string pPath)
     {
-        if (!File.Exists(pPath))
-        {
-            Debug.LogError("Terrain file not found : " + pPath);
-            return;
-        }
-
-        JSONNode lNode;
-        try
-        {
-            lNode = JSON.Parse(File.ReadAllText(pPath));
-        }
-        catch (Exception lE)
-        {
-            Debug.LogError("Terrain file unreadable : " + pPath + " : " + lE.Message);
-            return;
-        }
-
-        int lColumns = lNode["columns"].AsInt;
-        int lRows = lNode["rows"].AsInt;
-        float lCellSize = lNode["cellSize"].AsFloat;
+        JSONNode lNode = JSON.Parse(File.ReadAllText(pPath));
         JSONNode lAltitudes = lNode["altitudes"];
-        if (lColumns < 2 || lRows < 2 || lCellSize <= 0)
-        {
-            Debug.LogError("Terrain file needs at least 2 columns, 2 rows and a positive cellSize : " + pPath);
-            return;
-        }
-        if (lAltitudes.Count != lColumns * lRows)
-        {
-            Debug.LogWarning("Terrain file has " + lAltitudes.Count + " altitudes for " + (lColumns * lRows) + " grid points; missing ones are 0.");
-        }
-
-        mColumns = lColumns;
-        mRows = lRows;
-        mCellSize = lCellSize;
-        mAltitudes = new float[lColumns * lRows];
+        mColumns = lNode["columns"].AsInt;
+        mRows = lNode["rows"].AsInt;
+        mCellSize = lNode["cellSize"].AsFloat;
+        mAltitudes = new float[mColumns * mRows];
         mMinAltitude = float.MaxValue;
         mMaxAltitude = float.MinValue;
         for (int i = 0; i < mAltitudes.Length; i++)
         {
-            mAltitudes[i] = i < lAltitudes.Count ? lAltitudes[i].AsFloat : 0f;
+            mAltitudes[i] = lAltitudes[i].AsFloat;
             mMinAltitude = Mathf.Min(mMinAltitude, mAltitudes[i]);
             mMaxAltitude = Mathf.Max(mMaxAltitude, mAltitudes[i]);
         }
@@ -231,7 +159,7 @@ public class WorldManager
 
     /// <summary>
     /// The grid as a mesh: each cell is two triangles split along its south-west to north-east
-    /// diagonal, as GetAltitude interpolates. Without a grid, a flat 1 km square.
+    /// diagonal, as GetAltitude interpolates.
     /// </summary>
     private void BuildTerrainObject()
     {
@@ -240,38 +168,16 @@ public class WorldManager
         MeshFilter lFilter = TerrainObject.AddComponent<MeshFilter>();
         TerrainObject.AddComponent<MeshRenderer>();
 
-        int lColumns = HasGrid ? mColumns : 2;
-        int lRows = HasGrid ? mRows : 2;
-        int lStep = 1;
-        while (((lColumns - 1) / lStep + 1) * ((lRows - 1) / lStep + 1) > cMaxMeshVertices)
-        {
-            lStep++;
-        }
-
-        int lMeshColumns = (lColumns - 1) / lStep + 1;
-        int lMeshRows = (lRows - 1) / lStep + 1;
+        int lMeshColumns = mColumns;
+        int lMeshRows = mRows;
         Vector3[] lVertices = new Vector3[lMeshColumns * lMeshRows];
         Vector2[] lUvs = new Vector2[lVertices.Length];
-        Bounds lBounds = TerrainBounds;
 
         for (int r = 0; r < lMeshRows; r++)
         {
             for (int c = 0; c < lMeshColumns; c++)
             {
-                Vector3 lVertex;
-                if (HasGrid)
-                {
-                    int lGridColumn = c * lStep;
-                    int lGridRow = r * lStep;
-                    lVertex = new Vector3(lGridColumn * mCellSize * mScale,
-                                          mAltitudes[lGridRow * mColumns + lGridColumn] * mScale,
-                                          lGridRow * mCellSize * mScale);
-                }
-                else
-                {
-                    lVertex = new Vector3(lBounds.min.x + c * lBounds.size.x, 0f, lBounds.min.z + r * lBounds.size.z);
-                }
-                lVertices[r * lMeshColumns + c] = lVertex;
+                lVertices[r * lMeshColumns + c] = new Vector3(c * mCellSize * mScale, mAltitudes[r * mColumns + c] * mScale, r * mCellSize * mScale);
                 lUvs[r * lMeshColumns + c] = new Vector2((float)c / (lMeshColumns - 1), (float)r / (lMeshRows - 1));
             }
         }
@@ -307,15 +213,10 @@ public class WorldManager
 
     /// <summary>
     /// The ground altitude in metres at a world (x, z): linear over the two triangles of the grid
-    /// cell, clamped to the grid's edge outside it; 0 without a grid.
+    /// cell, clamped to the grid's edge outside it.
     /// </summary>
     private float GetAltitude(float pX, float pZ)
     {
-        if (!HasGrid)
-        {
-            return 0f;
-        }
-
         float lGridX = Mathf.Clamp(pX / (mCellSize * mScale), 0f, mColumns - 1);
         float lGridZ = Mathf.Clamp(pZ / (mCellSize * mScale), 0f, mRows - 1);
         int lColumn = Mathf.Min(Mathf.FloorToInt(lGridX), mColumns - 2);
@@ -400,24 +301,6 @@ public class WorldManager
             }
             lPrevious = lCurrent;
         }
-    }
-
-    /// <summary>
-    /// Without a grid the ground is the plane y = 0.
-    /// </summary>
-    private bool HitFlatGround(Ray pRay, out float pDistance)
-    {
-        pDistance = 0f;
-        if (pRay.origin.y <= 0f)
-        {
-            return pRay.origin.y == 0f;
-        }
-        if (pRay.direction.y >= 0f)
-        {
-            return false;
-        }
-        pDistance = -pRay.origin.y / pRay.direction.y;
-        return true;
     }
 
     /// <summary>
