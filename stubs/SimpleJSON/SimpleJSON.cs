@@ -158,15 +158,10 @@ namespace SimpleJSON
             public JSONNode Current => mList != null && mPos >= 0 && mPos < mList.Count ? mList[mPos] : null;
 
             public bool MoveNext() => mList != null && ++mPos < mList.Count;
-
-            public ValueEnumerator GetEnumerator() => this;
         }
 
         /// <summary>Node's Value; null for a C# null, a missing node or a JSON null.</summary>
         public static implicit operator string(JSONNode d) => d is null || d.IsNullish ? null : d.Value;
-
-        /// <summary>A string node (a null string gives a JSON null node).</summary>
-        public static implicit operator JSONNode(string s) => s == null ? new JSONNode(Kind.Null) : new JSONNode(Kind.String, s);
 
         /// <summary>A missing node, a JSON null and a C# null are all equal; real nodes only by
         /// reference. With a string on the right (node == "abc"), compares the node's string form.</summary>

@@ -88,7 +88,6 @@ namespace UnityEngine
             return y * width + x;
         }
         public void SetPixel(int x, int y, Color color) { if (mPixels.Length > 0) mPixels[Index(x, y)] = color; }
-        public Color GetPixel(int x, int y) { return mPixels.Length > 0 ? mPixels[Index(x, y)] : Color.clear; }
         public void Apply() { }
 
         internal override Object CloneAsset()
@@ -125,8 +124,6 @@ namespace UnityEngine
 
     public class Font : Object
     {
-        public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     /// <summary>No shader code: a named placeholder, the same object for the same name.</summary>
@@ -189,9 +186,7 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { mColors[name] = value; }
         public Color GetColor(string name) { return mColors.TryGetValue(name, out var c) ? c : default; }
         public void SetVector(string name, Vector4 value) { mVectors[name] = value; }
-        public Vector4 GetVector(string name) { return mVectors.TryGetValue(name, out var v) ? v : default; }
         public void SetFloat(string name, float value) { mFloats[name] = value; }
-        public float GetFloat(string name) { return mFloats.TryGetValue(name, out var f) ? f : 0f; }
     }
 
     /// <summary>As in Unity, the array getters return copies and the setters copy, so changing a
@@ -206,7 +201,6 @@ namespace UnityEngine
         public Bounds bounds { get; set; }
 
         public Vector3[] vertices { get { return Copy(mVertices); } set { mVertices = Copy(value); } }
-        public Vector3[] normals { get { return Copy(mNormals); } set { if (Fits(value, "normals")) mNormals = Copy(value); } }
         public Vector2[] uv { get { return Copy(mUv); } set { if (Fits(value, "uv")) mUv = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(mUv2); } set { if (Fits(value, "uv2")) mUv2 = Copy(value); } }
         public Vector4[] tangents { get { return Copy(mTangents); } set { if (Fits(value, "tangents")) mTangents = Copy(value); } }
@@ -269,7 +263,7 @@ namespace UnityEngine
         public void UploadMeshData(bool markNoLongerReadable) { }
     }
 
-    /// <summary>Keys sorted by time; Evaluate is linear between keys and constant outside them.</summary>
+    /// <summary>Keys sorted by time.</summary>
     public class AnimationCurve
     {
         readonly List<(float time, float value)> mKeys = new List<(float, float)>();
@@ -282,19 +276,6 @@ namespace UnityEngine
             if (i < mKeys.Count && mKeys[i].time == time) return -1;
             mKeys.Insert(i, (time, value));
             return i;
-        }
-
-        public float Evaluate(float time)
-        {
-            if (mKeys.Count == 0) return 0f;
-            if (time <= mKeys[0].time) return mKeys[0].value;
-            for (int i = 1; i < mKeys.Count; i++)
-                if (time <= mKeys[i].time)
-                {
-                    var a = mKeys[i - 1]; var b = mKeys[i];
-                    return Mathf.LerpUnclamped(a.value, b.value, (time - a.time) / (b.time - a.time));
-                }
-            return mKeys[mKeys.Count - 1].value;
         }
 
         internal AnimationCurve Copy()

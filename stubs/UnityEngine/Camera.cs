@@ -1,32 +1,14 @@
 // Stand-in for the Unity engine, written for this project (not Unity's code): a perspective
 // camera with a viewport rect, projecting between screen pixels and the world.
-using System.Linq;
-
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        float mFieldOfView = 60f, mNear = 0.3f, mFar = 1000f;
+        float mFieldOfView = 60f, mNear = 0.3f;
         Rect mRect = new Rect(0f, 0f, 1f, 1f);
-        Color mBackground = new Color(0.192f, 0.302f, 0.475f, 0.02f);
-
-        /// <summary>The first enabled camera tagged "MainCamera", else the first enabled camera, else the first camera.</summary>
-        public static Camera main
-        {
-            get
-            {
-                Camera[] lCameras = EngineLoop.LiveComponents<Camera>().ToArray();
-                return lCameras.FirstOrDefault(c => c.isActiveAndEnabled && c.tag == "MainCamera")
-                    ?? lCameras.FirstOrDefault(c => c.isActiveAndEnabled) ?? lCameras.FirstOrDefault();
-            }
-        }
 
         /// <summary>Vertical, in degrees.</summary>
         public float fieldOfView { get { return mFieldOfView; } set { mFieldOfView = value; } }
-        public float nearClipPlane { get { return mNear; } set { mNear = value; } }
-        public float farClipPlane { get { return mFar; } set { mFar = value; } }
-        public bool orthographic { get { return false; } }
-        public Color backgroundColor { get { return mBackground; } set { mBackground = value; } }
 
         /// <summary>Normalized viewport on the screen.</summary>
         public Rect rect { get { return mRect; } set { mRect = value; } }
@@ -41,8 +23,6 @@ namespace UnityEngine
                 return new Rect(lX0 * Screen.width, lY0 * Screen.height, (lX1 - lX0) * Screen.width, (lY1 - lY0) * Screen.height);
             }
         }
-        public int pixelWidth { get { return Mathf.RoundToInt(pixelRect.width); } }
-        public int pixelHeight { get { return Mathf.RoundToInt(pixelRect.height); } }
         public float aspect { get { Rect r = pixelRect; return r.height > 0 ? r.width / r.height : 1f; } }
 
         /// <summary>Half the view's tangent extents: x = tan(half horizontal fov), y = tan(half vertical fov).</summary>

@@ -42,13 +42,10 @@ namespace UnityEngine
                 if (Runs(m)) Call(m, "Update");
             }
             foreach (var c in sCoroutines.ToArray())
-                if (!c.mDone && !c.mStopped && c.mWaitingOn == null && !c.mWaitEndOfFrame
-                    && c.mResumeFrame <= Time.frameCount && Time.time >= c.mResumeTime)
+                if (!c.mDone && !c.mStopped && c.mWaitingOn == null && c.mResumeFrame <= Time.frameCount)
                     Step(c);
             foreach (var m in sBehaviours.ToArray())
                 if (Runs(m) && m.mStarted) Call(m, "LateUpdate");
-            foreach (var c in sCoroutines.ToArray())
-                if (c.mWaitEndOfFrame && !c.mStopped) { c.mWaitEndOfFrame = false; Step(c); }
             ProcessDestroys();
             sCoroutines.RemoveAll(c => c.mDone || c.mStopped);
         }
@@ -171,7 +168,6 @@ namespace UnityEngine
                 if (!lMore) { Finish(c); return; }
                 object y = e.Current;
                 c.mResumeFrame = Time.frameCount + 1;
-                c.mResumeTime = 0;
                 if (y is IEnumerator lNested) y = StartCoroutine(c.mOwner, lNested);
                 if (y is Coroutine w)
                 {
@@ -179,8 +175,6 @@ namespace UnityEngine
                     c.mWaitingOn = w;
                     return;
                 }
-                if (y is WaitForSeconds ws) c.mResumeTime = Time.time + ws.mSeconds;
-                if (y is WaitForEndOfFrame) c.mWaitEndOfFrame = true;
                 return;
             }
         }
@@ -270,8 +264,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float unscaledTime { get { return time; } }
-        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; private set; }
         internal static void Advance(float dt) { deltaTime = dt; time += dt; frameCount++; }
         internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
@@ -289,7 +281,7 @@ namespace UnityEngine
         public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080 }; } }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
+    public enum KeyCode { Space = 32, Delete = 127 }
 
     /// <summary>What the player feeds: a mouse (the console has no touch screen) and keys.</summary>
     public static class Input
@@ -303,8 +295,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && sMouse; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && sMouse && !sMousePrevious; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && !sMouse && sMousePrevious; }
-        public static bool GetKey(KeyCode key) { return sKeys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return sKeys.Contains(key) && !sKeysPrevious.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !sKeys.Contains(key) && sKeysPrevious.Contains(key); }
 
         /// <summary>The player's side: the state the next frame sees.</summary>
@@ -325,7 +315,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Application
     {

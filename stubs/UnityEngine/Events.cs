@@ -26,7 +26,6 @@ namespace UnityEngine.Events
         {
             mPersistent.Add(new PersistentCall { Target = target, Method = method, Argument = argument });
         }
-        public int GetPersistentEventCount() { return mPersistent.Count; }
 
         protected void InvokePersistent(object[] args)
         {
@@ -73,8 +72,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> mListeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { mListeners.Add(call); }
-        public void RemoveListener(UnityAction call) { mListeners.Remove(call); }
-        public void RemoveAllListeners() { mListeners.Clear(); }
         public void Invoke()
         {
             InvokePersistent(new object[0]);
@@ -86,7 +83,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { mListeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { mListeners.Remove(call); }
         public void RemoveAllListeners() { mListeners.Clear(); }
         public void Invoke(T0 arg0)
         {

@@ -8,19 +8,12 @@ namespace UnityEngine
     {
         float m_x, m_y, m_w, m_h;
         public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_w = width; m_h = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
 
         public float x { get => m_x; set => m_x = value; }
         public float y { get => m_y; set => m_y = value; }
         public float width { get => m_w; set => m_w = value; }
         public float height { get => m_h; set => m_h = value; }
-        public Vector2 position { get => new Vector2(m_x, m_y); set { m_x = value.x; m_y = value.y; } }
         public Vector2 size { get => new Vector2(m_w, m_h); set { m_w = value.x; m_h = value.y; } }
-        public Vector2 center { get => new Vector2(m_x + m_w / 2f, m_y + m_h / 2f); set { m_x = value.x - m_w / 2f; m_y = value.y - m_h / 2f; } }
-        public Vector2 min => new Vector2(xMin, yMin);
-        public Vector2 max => new Vector2(xMax, yMax);
         // Setting one edge keeps the opposite edge in place.
         public float xMin { get => Math.Min(m_x, m_x + m_w); set { float old = xMax; m_x = value; m_w = old - m_x; } }
         public float yMin { get => Math.Min(m_y, m_y + m_h); set { float old = yMax; m_y = value; m_h = old - m_y; } }
@@ -29,11 +22,7 @@ namespace UnityEngine
 
         // Min edges inclusive, max edges exclusive.
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-        public bool Contains(Vector3 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
 
-        public static bool operator ==(Rect a, Rect b) => a.m_x == b.m_x && a.m_y == b.m_y && a.m_w == b.m_w && a.m_h == b.m_h;
-        public static bool operator !=(Rect a, Rect b) => !(a == b);
         public bool Equals(Rect o) => m_x.Equals(o.m_x) && m_y.Equals(o.m_y) && m_w.Equals(o.m_w) && m_h.Equals(o.m_h);
         public override bool Equals(object o) => o is Rect r && Equals(r);
         public override int GetHashCode() => HashCode.Combine(m_x, m_y, m_w, m_h);
@@ -50,12 +39,6 @@ namespace UnityEngine
         public Vector3 extents { get => m_extents; set => m_extents = value; }
         public Vector3 min => m_center - m_extents;
         public Vector3 max => m_center + m_extents;
-
-        public bool Contains(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
 
         // 0 inside, else squared distance to the nearest point of the box.
         public float SqrDistance(Vector3 p)

@@ -20,7 +20,6 @@ namespace UnityEngine
         [NonSerialized] string mName = "";
 
         public virtual string name { get { return mName; } set { mName = value; } }
-        public int GetInstanceID() { return mId; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.mDestroyed; }
@@ -36,11 +35,9 @@ namespace UnityEngine
 
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object obj) { if (!IsNull(obj)) EngineLoop.QueueDestroy(obj); }
-        public static void Destroy(Object obj, float delay) { Destroy(obj); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T lClone = (T)Clone(original, null, false);
@@ -322,10 +319,8 @@ namespace UnityEngine
         public GameObject gameObject { get { return mGameObject; } }
         public Transform transform { get { return mGameObject.transform; } }
         public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
-        public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
 
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
@@ -364,8 +359,6 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.mStopped = true; }
-        public void StopAllCoroutines() { EngineLoop.StopCoroutines(this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -376,16 +369,6 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
         internal bool mDone, mStopped;
         internal int mResumeFrame;
-        internal float mResumeTime;
         internal Coroutine mWaitingOn;
-        internal bool mWaitEndOfFrame;
     }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float mSeconds;
-        public WaitForSeconds(float seconds) { mSeconds = seconds; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         [NonSerialized] Material mInstance;
 
         public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
-        public Material sharedMaterial { get { return mSharedMaterial; } set { mSharedMaterial = value; } }
 
         /// <summary>The first read makes and keeps this renderer's own copy of sharedMaterial.</summary>
         public Material material
@@ -28,35 +27,6 @@ namespace UnityEngine
                 return mInstance;
             }
             set { mSharedMaterial = value; }
-        }
-
-        /// <summary>World-space box: the mesh bounds for a MeshFilter, else the object's position.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                Bounds? lBox = LocalBounds(out bool lWorld);
-                if (lBox == null) return new Bounds(transform.position, Vector3.zero);
-                return lWorld ? lBox.Value : WorldBox(transform, lBox.Value);
-            }
-        }
-
-        /// <summary>Null when there is nothing to bound; pWorld tells whether the box is already in world space.</summary>
-        internal virtual Bounds? LocalBounds(out bool pWorld)
-        {
-            pWorld = false;
-            MeshFilter lFilter = GetComponent<MeshFilter>();
-            return lFilter != null && lFilter.sharedMesh != null ? lFilter.sharedMesh.bounds : (Bounds?)null;
-        }
-
-        /// <summary>The world axis-aligned box around a local box's eight corners.</summary>
-        internal static Bounds WorldBox(Transform pTr, Bounds pLocal)
-        {
-            Vector3 lMin = pLocal.min, lMax = pLocal.max;
-            Bounds lResult = new Bounds(pTr.TransformPoint(lMin), Vector3.zero);
-            for (int i = 1; i < 8; i++)
-                lResult.Encapsulate(pTr.TransformPoint(new Vector3((i & 1) == 0 ? lMin.x : lMax.x, (i & 2) == 0 ? lMin.y : lMax.y, (i & 4) == 0 ? lMin.z : lMax.z)));
-            return lResult;
         }
     }
 
@@ -87,8 +57,7 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] mPositions = { Vector3.zero, Vector3.forward };
-        float mStartWidth = 1f, mEndWidth = 1f, mWidthMultiplier = 1f;
-        bool mUseWorldSpace = true;
+        float mWidthMultiplier = 1f;
 
         public int positionCount
         {
@@ -100,20 +69,7 @@ namespace UnityEngine
             if (index < 0 || index >= mPositions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             mPositions[index] = position;
         }
-        public Vector3 GetPosition(int index) { return index >= 0 && index < mPositions.Length ? mPositions[index] : Vector3.zero; }
-        public float startWidth { get { return mStartWidth; } set { mStartWidth = value; } }
-        public float endWidth { get { return mEndWidth; } set { mEndWidth = value; } }
         public float widthMultiplier { get { return mWidthMultiplier; } set { mWidthMultiplier = value; } }
-        public bool useWorldSpace { get { return mUseWorldSpace; } set { mUseWorldSpace = value; } }
-
-        internal override Bounds? LocalBounds(out bool pWorld)
-        {
-            pWorld = mUseWorldSpace;
-            if (mPositions.Length == 0) return null;
-            var lBounds = new Bounds(mPositions[0], Vector3.zero);
-            foreach (var p in mPositions) lBounds.Encapsulate(p);
-            return lBounds;
-        }
     }
 
     /// <summary>Keeps its settings; it records no points (positionCount stays 0).</summary>
@@ -133,7 +89,6 @@ namespace UnityEngine
         public float widthMultiplier { get { return mWidthMultiplier; } set { mWidthMultiplier = value; } }
         /// <summary>Copied in and out, as in Unity.</summary>
         public AnimationCurve widthCurve { get { return mWidthCurve.Copy(); } set { mWidthCurve = value == null ? DefaultCurve() : value.Copy(); } }
-        public int positionCount { get { return 0; } }
         public void Clear() { }
     }
 
@@ -147,8 +102,6 @@ namespace UnityEngine
     {
         bool mEnabled = true;
         public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
-        /// <summary>World-space axis-aligned box.</summary>
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class BoxCollider : Collider
@@ -161,8 +114,6 @@ namespace UnityEngine
 
         /// <summary>The box in local space; a negative size counts as its absolute value.</summary>
         internal Bounds LocalBox { get { return new Bounds(mCenter, new Vector3(Math.Abs(mSize.x), Math.Abs(mSize.y), Math.Abs(mSize.z))); } }
-
-        public override Bounds bounds { get { return Renderer.WorldBox(transform, LocalBox); } }
     }
 
     public struct RaycastHit
@@ -171,7 +122,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
@@ -192,13 +142,6 @@ namespace UnityEngine
                 if (Intersect(lBox, ray, out RaycastHit lHit) && lHit.distance <= maxDistance) lHits.Add(lHit);
             }
             return lHits.OrderBy(h => h.distance).ToArray();
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity)
-        {
-            RaycastHit[] lHits = RaycastAll(ray, maxDistance);
-            hitInfo = lHits.Length > 0 ? lHits[0] : default;
-            return lHits.Length > 0;
         }
 
         /// <summary>Intersects in the box's local space (so rotation and scale are accounted for) and

@@ -9,7 +9,7 @@ namespace TMPro
     public class TMP_FontAsset : UnityEngine.Object { }
 
     [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
+    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, Strikethrough = 64 }
 
     // Vertical part in the high byte (1 top, 2 middle, 4 bottom), horizontal in the low one.
     public enum TextAlignmentOptions
@@ -19,7 +19,7 @@ namespace TMPro
         BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomJustified = 1032, BottomFlush = 1040
     }
 
-    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
+    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate }
 
     public class TextMeshProUGUI : MaskableGraphic
     {

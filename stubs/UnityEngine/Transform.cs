@@ -15,7 +15,6 @@ namespace UnityEngine
         internal Vector3 mLocalScale = Vector3.one;
 
         public Transform parent { get { return mParent; } set { SetParent(value); } }
-        public Transform root { get { return mParent == null ? this : mParent.root; } }
         public int childCount { get { return mChildren.Count; } }
         public Transform GetChild(int index) { return mChildren[index]; }
         public IEnumerator GetEnumerator() { return mChildren.ToArray().GetEnumerator(); }
@@ -39,7 +38,6 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -52,7 +50,6 @@ namespace UnityEngine
             lLocal = Quaternion.Inverse(mLocalRotation) * lLocal;
             return new Vector3(Div(lLocal.x, mLocalScale.x), Div(lLocal.y, mLocalScale.y), Div(lLocal.z, mLocalScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
@@ -61,15 +58,12 @@ namespace UnityEngine
             Vector3 lDir = worldPosition - position;
             if (lDir.sqrMagnitude > 0) rotation = Quaternion.LookRotation(lDir, worldUp);
         }
-        public void LookAt(Transform target) { LookAt(target.position); }
-        public void Rotate(Vector3 eulers) { mLocalRotation = mLocalRotation * Quaternion.Euler(eulers); }
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        public void Translate(Vector3 translation) { position += translation; }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         /// <summary>Keeps the world position, rotation and scale unless told not to.</summary>
@@ -100,8 +94,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { if (mParent != null) { mParent.mChildren.Remove(this); mParent.mChildren.Insert(0, this); } }
         public void SetAsLastSibling() { if (mParent != null) { mParent.mChildren.Remove(this); mParent.mChildren.Add(this); } }
-        public void SetSiblingIndex(int index) { if (mParent != null) { mParent.mChildren.Remove(this); mParent.mChildren.Insert(Math.Min(index, mParent.mChildren.Count), this); } }
-        public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
 
         /// <summary>Finds a child by name or path of names; inactive children are found too.</summary>
         public Transform Find(string n)
@@ -116,11 +108,6 @@ namespace UnityEngine
                 lCurrent = lNext;
             }
             return lCurrent;
-        }
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.mParent) if (t == p) return true;
-            return false;
         }
     }
 

@@ -170,9 +170,6 @@ namespace UnityEngine.UI
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
         [NonSerialized] bool mDragging;
 
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); } }
-        public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
         public float value { get { return m_Value; } set { Set(value); } }
 
         void Set(float pValue)
@@ -231,16 +228,10 @@ namespace UnityEngine.UI
 
     public class LayoutElement : MonoBehaviour
     {
-        [SerializeField] bool m_IgnoreLayout;
-        [SerializeField] float m_MinWidth = -1, m_MinHeight = -1, m_PreferredWidth = -1, m_PreferredHeight = -1, m_FlexibleWidth = -1, m_FlexibleHeight = -1;
+        [SerializeField] float m_PreferredWidth = -1, m_PreferredHeight = -1;
 
-        public bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
-        public float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
-        public float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
         public float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
         public float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
-        public float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
-        public float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
     }
 
     /// <summary>Not drawn; while enabled, EventSystem hits nothing of its children outside its rect.</summary>
@@ -248,16 +239,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_ShowMaskGraphic = true;
         public bool showMaskGraphic { get { return m_ShowMaskGraphic; } set { m_ShowMaskGraphic = value; } }
-    }
-
-    public class GridLayoutGroup : MonoBehaviour
-    {
-        [SerializeField] int m_ConstraintCount = 2;
-        [SerializeField] Vector2 m_CellSize = new Vector2(100, 100), m_Spacing = Vector2.zero;
-
-        public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Math.Max(1, value); } }
-        public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
     }
 
     public static class LayoutRebuilder
