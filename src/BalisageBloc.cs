@@ -2,27 +2,22 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The waymarking of a route: its title, the waymark banner in the waymark colour, an optional
-/// icon and an optional short text shown with the icon.
+/// The waymarking of a route: title, banner in the waymark colour, optional icon and icon text.
 /// View: children "Title" (Text), "Banner" (Image), "Icon" (Image), "IconText" (Text).
 /// </summary>
 public class BalisageBloc : MonoBehaviour
 {
     #region public methods
     /// <summary>
-    /// Fills the bloc; an empty title, a missing banner or icon and an empty icon text are hidden.
-    /// Without a colour the banner stays untinted (white).
+    /// Fills the bloc; a missing icon or an empty icon text is hidden.
     /// </summary>
     public void SetInfos(string pTitle, Sprite pBanner, Sprite pIcon, Color? pColor, string pTextIcon)
     {
-        Text lTitle = transform.Find("Title").GetComponent<Text>();
-        lTitle.text = pTitle;
-        lTitle.gameObject.SetActive(!string.IsNullOrEmpty(pTitle));
+        transform.Find("Title").GetComponent<Text>().text = pTitle;
 
         Image lBanner = transform.Find("Banner").GetComponent<Image>();
         lBanner.sprite = pBanner;
-        lBanner.color = pColor.HasValue ? pColor.Value : Color.white;
-        lBanner.gameObject.SetActive(pBanner != null);
+        lBanner.color = pColor.Value;
 
         Image lIcon = transform.Find("Icon").GetComponent<Image>();
         lIcon.sprite = pIcon;

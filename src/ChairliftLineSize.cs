@@ -10,13 +10,9 @@ public class ChairliftLineSize : MonoBehaviour
 
     /// <summary>
     /// World width per world unit of distance (about two pixels at a 60 degree field of view on
-    /// 1080 lines).
+    /// 1080 lines), and the narrowest width in metres.
     /// </summary>
     private const float cWidthPerDistance = 0.002f;
-
-    /// <summary>
-    /// Narrowest width, in metres.
-    /// </summary>
     private const float cMinWidth = 0.5f;
 
     /// <summary>
@@ -34,30 +30,16 @@ public class ChairliftLineSize : MonoBehaviour
 
     #region unityFunction
 
+    private void Awake()
+    {
+        mLine = GetComponent<LineRenderer>();
+    }
+
     private void Update()
     {
-        if (mLine == null)
-        {
-            mLine = GetComponent<LineRenderer>();
-        }
-        if (mLine == null || cam == null || Points == null || Points.Length == 0)
-        {
-            return;
-        }
-
         float lDistance;
-        if (Points.Length == 1)
-        {
-            lDistance = Vector3.Distance(cam.position, Points[0]);
-        }
-        else
-        {
-            Mathfx.GetNearestPoint(cam.position, Points, out lDistance);
-        }
-
-        float lScale = BaseApplication.GetInstance() != null && BaseApplication.GetInstance().CoordSystem != null
-            ? BaseApplication.GetInstance().CoordSystem.Scale : 1f;
-        mLine.widthMultiplier = Mathf.Max(cMinWidth * lScale, lDistance * cWidthPerDistance);
+        Mathfx.GetNearestPoint(cam.position, Points, out lDistance);
+        mLine.widthMultiplier = Mathf.Max(cMinWidth * BaseApplication.GetInstance().CoordSystem.Scale, lDistance * cWidthPerDistance);
     }
     #endregion
 }

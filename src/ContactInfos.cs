@@ -1,6 +1,5 @@
 /// <summary>
-/// The contact lines of a service (address, mail, web site, phone), as FicheServiceBase reads
-/// them from the content and InfosServiceBloc shows them. An empty string means no such line.
+/// The contact lines of a service; an empty string means no such line.
 /// </summary>
 public class ContactInfos
 {

@@ -8,13 +8,9 @@ using UnityEngine.UI;
 public class DescriptionBloc : MonoBehaviour
 {
     #region public methods
-    /// <summary>
-    /// Shows pDescription; the fiches hide the bloc themselves when it is empty.
-    /// </summary>
     public void SetDescription(string pDescription)
     {
-        Text lText = transform.Find("Text").GetComponent<Text>();
-        lText.text = pDescription != null ? pDescription.Trim() : "";
+        transform.Find("Text").GetComponent<Text>().text = pDescription;
     }
     #endregion
 }

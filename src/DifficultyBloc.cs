@@ -1,59 +1,37 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// A difficulty rating: a label and a row of icons, the first ones "on" and the rest "off".
-/// View (Resources "DifficultyBloc"): children "Label" (Text) and "Items" (RectTransform with an
-/// Image whose sprite Style.ApplyDefault sets to the default notation icon). Items' own Image is
-/// the model of the icons: its sprite stands in for a missing "on" sprite and it is not drawn
-/// itself. The icons are children "Item" (Image) of Items, in a row from the left, as high as
-/// Items (cMaxIconSize at most).
+/// A difficulty rating: a label and a row of icons, the first ones "on", the rest "off".
+/// View: children "Label" (Text) and "Items" (Image, not drawn: its sprite, set by
+/// Style.ApplyDefault, stands in for a missing "on" sprite); the icons become children "Item"
+/// (Image) of Items, as high as Items, from the left.
 /// </summary>
 public class DifficultyBloc : MonoBehaviour
 {
     #region Attributes/Parameters
-    const float cMaxIconSize = 30;
     const float cSpacing = 4;
-    /// <summary>
-    /// Alpha of an "off" icon drawn with the "on" sprite, when there is no "off" sprite.
-    /// </summary>
-    const float cOffAlpha = 0.3f;
     #endregion
-
-    private List<GameObject> mItems = new List<GameObject>();
 
     #region public methods
     /// <summary>
-    /// Shows pLabel and pMax icons, the first pValue of them with pSpriteOn.
+    /// Shows pMax icons, the first pValue with pSpriteOn; without pSpriteOff the others are the
+    /// "on" sprite, faded.
     /// </summary>
     public void SetInfos(string pLabel, Sprite pSpriteOn, Sprite pSpriteOff, int pValue, int pMax)
     {
-        Text lLabel = transform.Find("Label").GetComponent<Text>();
-        lLabel.text = pLabel;
-        lLabel.gameObject.SetActive(!string.IsNullOrEmpty(pLabel));
+        transform.Find("Label").GetComponent<Text>().text = pLabel;
 
         RectTransform lItems = transform.Find("Items").GetComponent<RectTransform>();
         Image lModel = lItems.GetComponent<Image>();
-        if (lModel != null)
+        lModel.enabled = false;
+        if (pSpriteOn == null)
         {
-            if (pSpriteOn == null)
-            {
-                pSpriteOn = lModel.sprite;
-            }
-            lModel.enabled = false;
+            pSpriteOn = lModel.sprite;
         }
 
-        foreach (GameObject lOld in mItems)
-        {
-            Destroy(lOld);
-        }
-        mItems.Clear();
-
-        int lMax = Mathf.Max(0, pMax);
-        int lValue = Mathf.Clamp(pValue, 0, lMax);
-        float lSize = lItems.rect.height > 0 ? Mathf.Min(cMaxIconSize, lItems.rect.height) : cMaxIconSize;
-        for (int i = 0; i < lMax; i++)
+        float lSize = lItems.rect.height;
+        for (int i = 0; i < pMax; i++)
         {
             GameObject lItem = new GameObject("Item", typeof(RectTransform));
             lItem.layer = 5;
@@ -64,22 +42,12 @@ public class DifficultyBloc : MonoBehaviour
             lRect.sizeDelta = new Vector2(lSize, lSize);
 
             Image lImage = lItem.AddComponent<Image>();
-            if (i < lValue)
+            lImage.sprite = i < pValue || pSpriteOff == null ? pSpriteOn : pSpriteOff;
+            if (i >= pValue && pSpriteOff == null)
             {
-                lImage.sprite = pSpriteOn;
+                lImage.color = new Color(1, 1, 1, 0.3f);
             }
-            else if (pSpriteOff != null)
-            {
-                lImage.sprite = pSpriteOff;
-            }
-            else
-            {
-                lImage.sprite = pSpriteOn;
-                lImage.color = new Color(1, 1, 1, cOffAlpha);
-            }
-            mItems.Add(lItem);
         }
-        lItems.gameObject.SetActive(lMax > 0);
     }
     #endregion
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// Shows and hides the map objects of data nodes. A map object registered in a group (AddGroup)
@@ -11,7 +10,7 @@ public class Display3D
     #region Variable
 
     /// <summary>
-    /// The group of each grouped map object (objects in no group are absent).
+    /// The group of each grouped map object.
     /// </summary>
     private Dictionary<MapObject, string> mGroups = new Dictionary<MapObject, string>();
     #endregion
@@ -22,7 +21,7 @@ public class Display3D
     {
         foreach (MapObject lObject in MapObject.GetAll())
         {
-            lObject.Show();
+            lObject.gameObject.SetActive(true);
         }
     }
 
@@ -30,19 +29,13 @@ public class Display3D
     {
         foreach (MapObject lObject in MapObject.GetAll())
         {
-            lObject.Hide();
+            lObject.gameObject.SetActive(false);
         }
     }
 
-    /// <summary>
-    /// Shows the node's map object, whatever its group.
-    /// </summary>
     public void Show(DataNode pNode)
     {
-        if (pNode != null && pNode.MapObject != null)
-        {
-            pNode.MapObject.Show();
-        }
+        pNode.MapObject.gameObject.SetActive(true);
     }
 
     /// <summary>
@@ -51,7 +44,17 @@ public class Display3D
     public List<DataNode> GetShowData(DataNode pNode, bool pRecursive)
     {
         List<DataNode> lResult = new List<DataNode>();
-        CollectShowData(pNode, pRecursive, lResult);
+        if (pNode.MapObject != null)
+        {
+            lResult.Add(pNode);
+        }
+        if (pRecursive)
+        {
+            foreach (DataNode lChild in pNode.Children)
+            {
+                lResult.AddRange(GetShowData(lChild, true));
+            }
+        }
         return lResult;
     }
 
@@ -64,7 +67,7 @@ public class Display3D
         {
             if (GetGroup(lObject) == pGroup)
             {
-                lObject.Show();
+                lObject.gameObject.SetActive(true);
             }
         }
     }
@@ -78,7 +81,7 @@ public class Display3D
         {
             if (GetGroup(lObject) == pGroup)
             {
-                lObject.Hide();
+                lObject.gameObject.SetActive(false);
             }
         }
     }
@@ -93,20 +96,13 @@ public class Display3D
         {
             if (GetGroup(lObject) == pGroup && !lKept.Contains(lObject))
             {
-                lObject.Hide();
+                lObject.gameObject.SetActive(false);
             }
         }
     }
 
-    /// <summary>
-    /// Puts the nodes' map objects in the group; only calls naming it show or hide them now.
-    /// </summary>
     public void AddGroup(string pGroup, List<DataNode> pNodes)
     {
-        if (pGroup == null)
-        {
-            return;
-        }
         foreach (MapObject lObject in ObjectsOf(pNodes))
         {
             mGroups[lObject] = pGroup;
@@ -134,67 +130,29 @@ public class Display3D
     public string GetGroup(MapObject pObject)
     {
         string lGroup;
-        return pObject != null && mGroups.TryGetValue(pObject, out lGroup) ? lGroup : null;
+        mGroups.TryGetValue(pObject, out lGroup);
+        return lGroup;
     }
 
-    public bool IsShown(MapObject pObject)
-    {
-        return pObject != null && pObject.IsVisible;
-    }
-
-    /// <summary>
-    /// The map objects shown now.
-    /// </summary>
     public List<MapObject> GetShownObjects()
     {
-        List<MapObject> lResult = new List<MapObject>();
-        foreach (MapObject lObject in MapObject.GetAll())
-        {
-            if (lObject.IsVisible)
-            {
-                lResult.Add(lObject);
-            }
-        }
-        return lResult;
+        return MapObject.GetAll().FindAll(lObject => lObject.gameObject.activeSelf);
     }
     #endregion
 
     #region privateFunction
 
-    private void CollectShowData(DataNode pNode, bool pRecursive, List<DataNode> pResult)
-    {
-        if (pNode == null)
-        {
-            return;
-        }
-        if (pNode.MapObject != null)
-        {
-            pResult.Add(pNode);
-        }
-        if (pRecursive && pNode.Children != null)
-        {
-            for (int i = 0; i < pNode.Children.Count; i++)
-            {
-                CollectShowData(pNode.Children[i], true, pResult);
-            }
-        }
-    }
-
     /// <summary>
-    /// The distinct map objects of the nodes.
+    /// The map objects of the nodes that have one.
     /// </summary>
     private static HashSet<MapObject> ObjectsOf(List<DataNode> pNodes)
     {
         HashSet<MapObject> lObjects = new HashSet<MapObject>();
-        if (pNodes == null)
+        foreach (DataNode lNode in pNodes)
         {
-            return lObjects;
-        }
-        for (int i = 0; i < pNodes.Count; i++)
-        {
-            if (pNodes[i] != null && pNodes[i].MapObject != null)
+            if (lNode.MapObject != null)
             {
-                lObjects.Add(pNodes[i].MapObject);
+                lObjects.Add(lNode.MapObject);
             }
         }
         return lObjects;

@@ -8,25 +8,20 @@ using UnityEngine.UI;
 public class ImageAndTextBloc : MonoBehaviour
 {
     #region public methods
-    /// <summary>
-    /// Shows the icon untinted and the text; a missing icon hides the icon.
-    /// </summary>
     public void SetInfos(Sprite pSprite, string pText)
     {
         SetInfos(pSprite, pText, Color.white);
     }
 
     /// <summary>
-    /// Shows the icon tinted with pColor and the text; a missing icon hides the icon.
+    /// Shows the icon tinted with pColor and the text.
     /// </summary>
     public void SetInfos(Sprite pSprite, string pText, Color pColor)
     {
         Image lIcon = transform.Find("Icon").GetComponent<Image>();
-        Text lText = transform.Find("Text").GetComponent<Text>();
         lIcon.sprite = pSprite;
         lIcon.color = pColor;
-        lIcon.gameObject.SetActive(pSprite != null);
-        lText.text = pText;
+        transform.Find("Text").GetComponent<Text>().text = pText;
     }
     #endregion
 }

@@ -36,16 +36,9 @@ public class MoveOnTrack : MonoBehaviour
     public void Init(Vector3[] pPoints, bool pIsSecond)
     {
         mTrack = new TrackUtils(pPoints);
-        if (pPoints == null || pPoints.Length < 2 || mTrack.TotalLength <= 0f)
-        {
-            mTrack = null;
-            return;
-        }
-
         mDistance = NearestDistanceAlong(pPoints, transform.position, pIsSecond ? mTrack.TotalLength * 0.5f : 0f);
         Vector3 lDirection;
-        Vector3 lOnTrack = mTrack.GetPosOnTrack(mDistance / mTrack.TotalLength, out lDirection);
-        mHeight = transform.position.y - lOnTrack.y;
+        mHeight = transform.position.y - mTrack.GetPosOnTrack(mDistance / mTrack.TotalLength, out lDirection).y;
     }
     #endregion
 
@@ -53,27 +46,18 @@ public class MoveOnTrack : MonoBehaviour
 
     private void Update()
     {
-        if (mTrack == null)
-        {
-            return;
-        }
-
         mDistance = Mathf.Repeat(mDistance + speed * Time.deltaTime, mTrack.TotalLength);
         Vector3 lDirection;
-        Vector3 lPosition = mTrack.GetPosOnTrack(mDistance / mTrack.TotalLength, out lDirection) + Vector3.up * mHeight;
-        transform.position = lPosition;
-        if (lDirection != Vector3.zero)
-        {
-            transform.LookAt(lPosition + (speed >= 0 ? lDirection : -lDirection));
-        }
+        transform.position = mTrack.GetPosOnTrack(mDistance / mTrack.TotalLength, out lDirection) + Vector3.up * mHeight;
+        transform.LookAt(transform.position + lDirection);
     }
     #endregion
 
     #region privateFunction
 
     /// <summary>
-    /// The distance along the polyline (from its start) of its point nearest to pPosition, among
-    /// the points at least pFrom along it.
+    /// The distance along the polyline (from its start) of its point horizontally nearest to
+    /// pPosition, among the points at least pFrom along it.
     /// </summary>
     private static float NearestDistanceAlong(Vector3[] pPoints, Vector3 pPosition, float pFrom)
     {
@@ -86,13 +70,12 @@ public class MoveOnTrack : MonoBehaviour
             Vector3 lB = pPoints[i];
             float lLength = Vector3.Distance(lA, lB);
             float lEnd = lStart + lLength;
+            // An out-and-back route repeats its turning point: that segment has no length.
             if (lEnd >= pFrom && lLength > 0f)
             {
                 float lT = Mathf.Clamp01(Vector3.Dot(pPosition - lA, lB - lA) / (lLength * lLength));
                 float lAlong = Mathf.Max(lStart + lT * lLength, pFrom);
-                Vector3 lPoint = Vector3.Lerp(lA, lB, (lAlong - lStart) / lLength);
-                // Only the horizontal distance counts: the object may stand above the line.
-                Vector3 lOffset = pPosition - lPoint;
+                Vector3 lOffset = pPosition - Vector3.Lerp(lA, lB, (lAlong - lStart) / lLength);
                 lOffset.y = 0f;
                 if (lOffset.sqrMagnitude < lBestSqr)
                 {

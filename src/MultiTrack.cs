@@ -3,20 +3,12 @@ using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
-/// A track of several lines (e.g. the runs of a ski area): each line is built by TrackBuilder
-/// under one GameObject named after the node's Url. Points are all the lines' points joined in
-/// order; Distance is the sum of the lines' lengths.
+/// A track of several lines (e.g. the legs of a circuit), each built by TrackBuilder under one
+/// GameObject named after the node's Url. Points are all the lines' points joined in order;
+/// Distance is the sum of the lines' lengths.
 /// </summary>
 public class MultiTrack : Track
 {
-    #region Variable
-
-    /// <summary>
-    /// Each line's world positions, on the ground.
-    /// </summary>
-    public List<Vector3[]> Lines { get; private set; } = new List<Vector3[]>();
-    #endregion
-
     #region Constructor
 
     public MultiTrack(DataNode pData) : base(pData)
@@ -27,43 +19,28 @@ public class MultiTrack : Track
     #region protectedFunction
 
     /// <summary>
-    /// The coordinates are a list of lines, each a list of GPS positions; lines of fewer than two
-    /// valid positions are skipped.
+    /// The coordinates are a list of lines, each a list of GPS positions.
     /// </summary>
-    protected override bool Build(JSONNode pCoordinates)
+    protected override void Build(JSONNode pCoordinates)
     {
+        List<Vector3[]> lLines = new List<Vector3[]>();
         List<Vector3> lAllPoints = new List<Vector3>();
         float lLength = 0f;
-        for (int i = 0; pCoordinates != null && i < pCoordinates.Count; i++)
+        for (int i = 0; i < pCoordinates.Count; i++)
         {
-            Vector3[] lLine = ReadGroundPositions(pCoordinates[i]);
-            if (lLine.Length >= 2)
-            {
-                Lines.Add(lLine);
-                lAllPoints.AddRange(lLine);
-                lLength += LengthOf(lLine);
-            }
-        }
-        if (Lines.Count == 0)
-        {
-            return false;
+            lLines.Add(ReadGroundPositions(pCoordinates[i]));
+            lAllPoints.AddRange(lLines[i]);
+            lLength += LengthOf(lLines[i]);
         }
         SetGeometry(lAllPoints.ToArray(), lLength);
 
-        Style lStyle = GetWorldStyle();
         gameObject = new GameObject(Data.Url);
-        for (int i = 0; i < Lines.Count; i++)
+        foreach (Vector3[] lLine in lLines)
         {
-            GameObject lLineObject = TrackBuilder.CreateTrack(Lines[i], lStyle, this);
-            if (lLineObject != null)
-            {
-                lLineObject.transform.SetParent(gameObject.transform);
-                mLines.Add(lLineObject);
-            }
+            GameObject lLineObject = TrackBuilder.CreateTrack(lLine, Data.Behaviour.WorldStyle, this);
+            lLineObject.transform.SetParent(gameObject.transform);
+            mLines.Add(lLineObject);
         }
-
-        ApplyMode(Mode);
-        return true;
     }
     #endregion
 }

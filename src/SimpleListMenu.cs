@@ -4,35 +4,17 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The list menu of a node's children: one item per child, made from the child's
-/// MenuItemTemplate, stacked top-down in this view; a click on an item navigates to it.
-/// The view is a RectTransform (the items become its children); it lives in a tab's scroll view,
-/// whose vertical position is kept per node between a close and the next open.
+/// The list menu of a node's children, in a tab's scroll view: one item per child from its
+/// MenuItemTemplate, stacked top-down; a click on an item navigates to it.
 /// </summary>
 public class SimpleListMenu : MonoBehaviour, IMenu
 {
-    #region Attributes/Parameters
-    /// <summary>
-    /// Height given to each new item; an item's own OnOpen may resize it.
-    /// </summary>
-    const float cItemHeight = 60;
-
-    /// <summary>
-    /// Items created in one frame before CreateAllItems yields.
-    /// </summary>
-    const int cItemsPerFrame = 5;
-    #endregion
-
     #region protected attribute
     /// <summary>
-    /// Vertical normalized position of the scroll view when the list of a node was closed, so
-    /// that the list opens again where it was left. Emptied on the way home.
+    /// Scroll position of each node's list at its close, restored at its next open.
     /// </summary>
     protected static Dictionary<DataNode, float> saveScrollPositionByData = new Dictionary<DataNode, float>();
 
-    /// <summary>
-    /// The items of the list, in the order of the node's children.
-    /// </summary>
     protected List<IMenu> mCurrentItems = new List<IMenu>();
     #endregion
 
@@ -41,36 +23,19 @@ public class SimpleListMenu : MonoBehaviour, IMenu
 
     public RectTransform RectTr { get; set; }
 
-    public bool IsPopup
-    {
-        get
-        {
-            // A list menu always takes its place in a tab, never over the page.
-            return false;
-        }
-    }
+    public bool IsPopup { get { return false; } }
 
     public bool IsSelected { get; set; }
 
-    /// <summary>
-    /// Places the list under pParent (the tab's scroll view), stretched to its width, top first.
-    /// </summary>
     public virtual void Init(DataNode pData, Transform pParent)
     {
         CurrentData = pData;
         RectTr = GetComponent<RectTransform>();
         RectTr.SetParent(pParent, false);
-        RectTr.anchorMin = new Vector2(0, 1);
-        RectTr.anchorMax = new Vector2(1, 1);
-        RectTr.pivot = new Vector2(0.5f, 1);
-        RectTr.anchoredPosition = Vector2.zero;
-        RectTr.sizeDelta = Vector2.zero;
-        RectTr.localScale = Vector3.one;
     }
 
     /// <summary>
-    /// Registers the consultation, builds the items, opens them and restores the scroll position
-    /// saved for this node.
+    /// Registers the consultation, builds and opens the items, restores the saved scroll position.
     /// </summary>
     public virtual IEnumerator OnOpen()
     {
@@ -82,9 +47,9 @@ public class SimpleListMenu : MonoBehaviour, IMenu
 
         yield return StartCoroutine(CreateAllItems());
 
-        // The items open together; the list waits for the last one.
+        // The items open together.
         List<Coroutine> lOpenings = new List<Coroutine>();
-        foreach (IMenu lItem in mCurrentItems.ToArray())
+        foreach (IMenu lItem in mCurrentItems)
         {
             lOpenings.Add(StartCoroutine(lItem.OnOpen()));
         }
@@ -92,86 +57,53 @@ public class SimpleListMenu : MonoBehaviour, IMenu
         {
             yield return lOpening;
         }
-        LayoutItems();
 
         float lPosition;
         if (saveScrollPositionByData.TryGetValue(CurrentData, out lPosition))
         {
-            ScrollRect lScroll = GetComponentInParent<ScrollRect>();
-            if (lScroll != null)
-            {
-                lScroll.verticalNormalizedPosition = lPosition;
-            }
+            GetComponentInParent<ScrollRect>().verticalNormalizedPosition = lPosition;
         }
     }
 
     /// <summary>
-    /// Saves the scroll position for this node, closes the items (not when the list is inactive, in
-    /// a hidden tab: they go with it) and destroys the list. The destroy takes effect at the end of
-    /// the frame, so a caller can still read the list after this returns.
+    /// Saves the scroll position and destroys the list (at the end of the frame). The items'
+    /// OnClose do nothing and are not called: a list in a hidden tab could not run them.
     /// </summary>
     public virtual IEnumerator OnClose()
     {
-        ScrollRect lScroll = GetComponentInParent<ScrollRect>();
-        if (lScroll != null && CurrentData != null)
-        {
-            saveScrollPositionByData[CurrentData] = lScroll.verticalNormalizedPosition;
-        }
-
-        List<Coroutine> lClosings = new List<Coroutine>();
-        foreach (IMenu lItem in mCurrentItems.ToArray())
-        {
-            if ((lItem as Object) != null && isActiveAndEnabled)
-            {
-                lClosings.Add(StartCoroutine(lItem.OnClose()));
-            }
-        }
-        foreach (Coroutine lClosing in lClosings)
-        {
-            yield return lClosing;
-        }
-
+        saveScrollPositionByData[CurrentData] = GetComponentInParent<ScrollRect>().verticalNormalizedPosition;
         Destroy(gameObject);
+        yield break;
     }
 
     /// <summary>
-    /// Selects the item showing pNode and deselects all the others.
+    /// Selects the item showing pNode and deselects the others.
     /// </summary>
     public virtual void Select(DataNode pNode)
     {
-        bool lFound = false;
         foreach (IMenu lItem in mCurrentItems)
         {
             if (lItem.CurrentData == pNode)
             {
                 lItem.Select(pNode);
-                lFound = true;
             }
             else
             {
                 lItem.Deselect(pNode);
             }
         }
-        IsSelected = lFound;
     }
 
-    /// <summary>
-    /// Deselects every item.
-    /// </summary>
     public virtual void Deselect(DataNode pNode)
     {
         foreach (IMenu lItem in mCurrentItems)
         {
             lItem.Deselect(pNode);
         }
-        IsSelected = false;
     }
     #endregion
 
     #region public static
-    /// <summary>
-    /// Forgets every saved scroll position (the lists open again at the top).
-    /// </summary>
     public static void ClearSavePosition()
     {
         saveScrollPositionByData.Clear();
@@ -180,26 +112,20 @@ public class SimpleListMenu : MonoBehaviour, IMenu
 
     #region protected methods
     /// <summary>
-    /// Instantiate all items for <c>CurrentData</c>, a few per frame.
+    /// Instantiate all items for <c>CurrentData</c>
     /// </summary>
     protected virtual IEnumerator CreateAllItems()
     {
-        List<DataNode> lChildren = CurrentData.Children;
-        for (int i = 0; i < lChildren.Count; i++)
+        foreach (DataNode lChild in CurrentData.Children)
         {
-            CreateItem(lChildren[i]);
-            LayoutItems();
-            if ((i + 1) % cItemsPerFrame == 0 && i + 1 < lChildren.Count)
-            {
-                yield return null;
-            }
+            CreateItem(lChild);
         }
-        LayoutItems();
+        yield break;
     }
 
     /// <summary>
-    /// Instantiates the item of pNode from its MenuItemTemplate, places it at the end of the list
-    /// and makes its button navigate to pNode. Null (logged) when the template gives no item.
+    /// Adds the item of pNode at the end of the list; its button, if any, navigates to pNode.
+    /// Null (logged) when the template gives no item.
     /// </summary>
     protected virtual IMenu CreateItem(DataNode pNode)
     {
@@ -210,23 +136,13 @@ public class SimpleListMenu : MonoBehaviour, IMenu
             Debug.LogError("No menu item prefab for : " + pNode.Url + " (" + pNode.Behaviour.MenuItemTemplate + ")");
             return null;
         }
-
         lItem.Init(pNode, RectTr);
-
-        RectTransform lItemRect = lItem.RectTr != null ? lItem.RectTr : lGo.GetComponent<RectTransform>();
-        lItemRect.SetParent(RectTr, false);
-        lItemRect.anchorMin = new Vector2(0, 1);
-        lItemRect.anchorMax = new Vector2(1, 1);
-        lItemRect.pivot = new Vector2(0.5f, 1);
-        lItemRect.anchoredPosition = Vector2.zero;
-        lItemRect.sizeDelta = new Vector2(0, lItemRect.sizeDelta.y);
-        lItemRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, cItemHeight);
-        lItemRect.localScale = Vector3.one;
+        lItem.RectTr.SetParent(RectTr, false);
 
         Button lButton = lGo.GetComponent<Button>();
         if (lButton != null)
         {
-            lButton.onClick.AddListener(delegate { OnItemClick(pNode); });
+            lButton.onClick.AddListener(delegate { BaseApplication.GetInstance().MenuMgr.NavigateTo(pNode); });
         }
 
         mCurrentItems.Add(lItem);
@@ -235,41 +151,23 @@ public class SimpleListMenu : MonoBehaviour, IMenu
     #endregion
 
     #region private methods
-    private void OnItemClick(DataNode pNode)
-    {
-        BaseApplication.GetInstance().MenuMgr.NavigateTo(pNode);
-    }
-
     /// <summary>
-    /// Stacks the shown items top-down (there is no layout engine) and gives the list the height
-    /// of its items, which the tab reads to size its scroll view.
+    /// Stacks the shown items top-down (they may be resized or hidden at any time) and takes
+    /// their height, which the tab reads to size its scroll view.
     /// </summary>
-    private void LayoutItems()
+    private void LateUpdate()
     {
-        if (RectTr == null)
-        {
-            return;
-        }
         float lTop = 0;
         foreach (IMenu lItem in mCurrentItems)
         {
             RectTransform lItemRect = lItem.RectTr;
-            if (lItemRect == null || !lItemRect.gameObject.activeSelf)
+            if (lItemRect.gameObject.activeSelf)
             {
-                continue;
+                lItemRect.anchoredPosition = new Vector2(lItemRect.anchoredPosition.x, -lTop);
+                lTop += lItemRect.rect.height;
             }
-            lItemRect.anchoredPosition = new Vector2(lItemRect.anchoredPosition.x, -lTop);
-            lTop += lItemRect.rect.height;
         }
         RectTr.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, lTop);
-    }
-
-    /// <summary>
-    /// Items may be resized (their OnOpen) or hidden (a filter) at any time: the stack follows.
-    /// </summary>
-    private void LateUpdate()
-    {
-        LayoutItems();
     }
     #endregion
 }

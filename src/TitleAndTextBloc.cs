@@ -8,16 +8,10 @@ using UnityEngine.UI;
 public class TitleAndTextBloc : MonoBehaviour
 {
     #region public methods
-    /// <summary>
-    /// Shows the title and the text; an empty title hides the title line.
-    /// </summary>
     public void SetInfos(string pTitle, string pText)
     {
-        Text lTitle = transform.Find("Title").GetComponent<Text>();
-        Text lText = transform.Find("Text").GetComponent<Text>();
-        lTitle.text = pTitle;
-        lTitle.gameObject.SetActive(!string.IsNullOrEmpty(pTitle));
-        lText.text = pText != null ? pText.Trim() : "";
+        transform.Find("Title").GetComponent<Text>().text = pTitle;
+        transform.Find("Text").GetComponent<Text>().text = pText;
     }
     #endregion
 }

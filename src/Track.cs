@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using SimpleJSON;
 using UnityEngine;
 
@@ -11,17 +12,14 @@ public class Track : MapObject
 {
     #region Variable
 
-    private const string cSelectorView = "Selector";
-
     /// <summary>
     /// The line's colour in normal mode and when highlighted or simulated (set by TrackBuilder).
     /// </summary>
-    public Color normalColor = Color.black;
-    public Color selectedColor = Color.white;
+    public Color normalColor;
+    public Color selectedColor;
 
     /// <summary>
-    /// The GameObjects whose renderer draws the line (one for a track, one per line for a
-    /// MultiTrack).
+    /// The objects whose renderer draws the line (one per line of a MultiTrack).
     /// </summary>
     protected List<GameObject> mLines = new List<GameObject>();
 
@@ -41,10 +39,7 @@ public class Track : MapObject
     public float maxAltitude { get; protected set; }
     public float minAltitude { get; protected set; }
 
-    /// <summary>
-    /// A walker can follow it: it has at least two points.
-    /// </summary>
-    public bool Simulable { get { return Points != null && Points.Length >= 2; } }
+    public bool Simulable { get { return Points.Length >= 2; } }
     #endregion
 
     #region Constructor
@@ -64,26 +59,19 @@ public class Track : MapObject
 
     #region protectedFunction
 
-    protected override bool Build(JSONNode pCoordinates)
+    protected override void Build(JSONNode pCoordinates)
     {
         Vector3[] lPoints = ReadGroundPositions(pCoordinates);
-        if (lPoints.Length < 2)
-        {
-            return false;
-        }
         SetGeometry(lPoints, LengthOf(lPoints));
-
-        Style lStyle = GetWorldStyle();
-        gameObject = TrackBuilder.CreateTrack(this, lStyle);
-        if (gameObject == null)
-        {
-            return false;
-        }
+        gameObject = TrackBuilder.CreateTrack(this, Data.Behaviour.WorldStyle);
         mLines.Add(gameObject);
 
-        AddSelector(lStyle);
-        ApplyMode(Mode);
-        return true;
+        if (Data.Behaviour.WorldStyle.InfoExist("selector") && Data.Behaviour.WorldStyle.GetValue("selector").AsBool)
+        {
+            GameObject lSelector = Object.Instantiate(Resources.Load<GameObject>("Selector"));
+            lSelector.transform.SetParent(gameObject.transform);
+            lSelector.GetComponent<Selector>().SetTrack(this);
+        }
     }
 
     /// <summary>
@@ -91,37 +79,24 @@ public class Track : MapObject
     /// </summary>
     protected override void ApplyMode(int pMode)
     {
-        Color lColor = pMode == (int)IdObjectMode.NORMAL ? normalColor : selectedColor;
-        for (int i = 0; i < mLines.Count; i++)
+        foreach (GameObject lLine in mLines)
         {
-            Renderer lRenderer = mLines[i] != null ? mLines[i].GetComponent<Renderer>() : null;
-            if (lRenderer != null)
-            {
-                lRenderer.material.color = lColor;
-            }
+            lLine.GetComponent<Renderer>().material.color = pMode == (int)IdObjectMode.NORMAL ? normalColor : selectedColor;
         }
     }
 
     /// <summary>
-    /// Sets the points and what follows from them: the distance from a world length, and the
-    /// altitudes of the ground under them.
+    /// Sets the points, the distance from their world length, and the altitudes of the ground
+    /// under them.
     /// </summary>
     protected void SetGeometry(Vector3[] pPoints, float pWorldLength)
     {
         BaseApplication lApp = BaseApplication.GetInstance();
         Points = pPoints;
         Distance = pWorldLength / lApp.CoordSystem.Scale / 1000f;
-
         float[] lAltitudes = lApp.WorldMng.GetTerrainAltitudeUnder(pPoints);
-        float lMin = float.MaxValue;
-        float lMax = float.MinValue;
-        for (int i = 0; i < lAltitudes.Length; i++)
-        {
-            lMin = Mathf.Min(lMin, lAltitudes[i]);
-            lMax = Mathf.Max(lMax, lAltitudes[i]);
-        }
-        minAltitude = lAltitudes.Length > 0 ? lMin : 0f;
-        maxAltitude = lAltitudes.Length > 0 ? lMax : 0f;
+        minAltitude = lAltitudes.Min();
+        maxAltitude = lAltitudes.Max();
     }
 
     /// <summary>
@@ -135,37 +110,6 @@ public class Track : MapObject
             lLength += Vector3.Distance(pPoints[i - 1], pPoints[i]);
         }
         return lLength;
-    }
-    #endregion
-
-    #region privateFunction
-
-    private void AddSelector(Style pStyle)
-    {
-        if (pStyle == null || !pStyle.InfoExist("selector") || !pStyle.GetValue("selector").AsBool)
-        {
-            return;
-        }
-        // The selector takes its trail colour from the line's renderer.
-        if (gameObject.GetComponent<Renderer>() == null)
-        {
-            return;
-        }
-
-        GameObject lView = Resources.Load<GameObject>(cSelectorView);
-        GameObject lSelectorObject = lView != null ? Object.Instantiate(lView) : new GameObject(cSelectorView);
-        lSelectorObject.name = cSelectorView;
-        lSelectorObject.transform.SetParent(gameObject.transform);
-        if (lSelectorObject.GetComponentInChildren<TrailRenderer>(true) == null)
-        {
-            lSelectorObject.AddComponent<TrailRenderer>();
-        }
-        Selector lSelector = lSelectorObject.GetComponent<Selector>();
-        if (lSelector == null)
-        {
-            lSelector = lSelectorObject.AddComponent<Selector>();
-        }
-        lSelector.SetTrack(this);
     }
     #endregion
 }

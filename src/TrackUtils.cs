@@ -8,9 +8,6 @@ public class TrackUtils
 {
     #region Variable
 
-    /// <summary>
-    /// The polyline's points.
-    /// </summary>
     public Vector3[] track;
 
     /// <summary>
@@ -28,58 +25,39 @@ public class TrackUtils
 
     public TrackUtils(Vector3[] pTrack)
     {
-        track = pTrack ?? new Vector3[0];
-        float lTotal = 0f;
+        track = pTrack;
         for (int i = 1; i < track.Length; i++)
         {
-            lTotal += (track[i] - track[i - 1]).magnitude;
-            mSegLengths.Add(lTotal);
+            TotalLength += (track[i] - track[i - 1]).magnitude;
+            mSegLengths.Add(TotalLength);
         }
-        TotalLength = lTotal;
     }
     #endregion
 
     #region publicFunction
 
     /// <summary>
-    /// The point at that fraction of the length and the direction of its segment. A fraction
+    /// The point at that fraction of the length and the direction of its segment; a fraction
     /// outside 0..1 gives the end it passed. With lengths [3, 7] and 0.5, the distance is 3.5:
     /// segment 1, an eighth of the way along it.
     /// </summary>
     public Vector3 GetPosOnTrack(float pFrac, out Vector3 pDirection)
     {
-        pDirection = Vector3.zero;
-        if (track.Length == 0)
-        {
-            return Vector3.zero;
-        }
-        if (track.Length == 1)
-        {
-            return track[0];
-        }
-
         int lSeg = GetSeg(pFrac);
         float lStart = lSeg > 0 ? mSegLengths[lSeg - 1] : 0f;
-        float lSegLength = mSegLengths[lSeg] - lStart;
-        // Lerp clamps, so a fraction past either end holds at that end.
-        float lLocal = lSegLength > 0f ? (pFrac * TotalLength - lStart) / lSegLength : 0f;
-
         Vector3 lFrom = track[lSeg];
         Vector3 lTo = track[lSeg + 1];
         pDirection = (lTo - lFrom).normalized;
-        return Vector3.Lerp(lFrom, lTo, lLocal);
+        // Lerp clamps, so a fraction past either end holds at that end.
+        return Vector3.Lerp(lFrom, lTo, (pFrac * TotalLength - lStart) / (mSegLengths[lSeg] - lStart));
     }
 
     /// <summary>
     /// The index of the first segment whose end reaches that fraction of the length (the
-    /// fraction clamped to 0..1); 0 when there is no segment.
+    /// fraction clamped to 0..1).
     /// </summary>
     public int GetSeg(float pFrac)
     {
-        if (mSegLengths.Count == 0)
-        {
-            return 0;
-        }
         float lDistance = Mathf.Clamp(pFrac, 0f, 1f) * TotalLength;
         int lSeg = 0;
         while (lSeg < mSegLengths.Count - 1 && lDistance > mSegLengths[lSeg])

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
@@ -13,132 +12,57 @@ public class ZoneModule : MonoBehaviour, IModule
     #region Variable
 
     /// <summary>
-    /// A zone node and its polygon on the ground (world).
+    /// The zones, one per Url (the nodes of every language share it).
     /// </summary>
-    private class ZoneInfo
-    {
-        public DataNode Node;
-        public Vector3[] Polygon;
-        public float Area;
-    }
-
-    private List<ZoneInfo> mZones = new List<ZoneInfo>();
+    private List<Zone> mZones = new List<Zone>();
     #endregion
 
     #region IModule
 
-    /// <summary>
-    /// Collects the zone nodes among pNode (one per Url: the first seen).
-    /// </summary>
     public IEnumerator Setup(List<DataNode> pNode = null)
     {
-        mZones.Clear();
-        HashSet<string> lUrls = new HashSet<string>();
-        if (pNode != null)
-        {
-            for (int i = 0; i < pNode.Count; i++)
-            {
-                DataNode lNode = pNode[i];
-                if (lNode == null || lNode.JSONNode == null || lUrls.Contains(lNode.Url))
-                {
-                    continue;
-                }
-                JSONNode lGeometry = lNode.JSONNode["geometry"];
-                if (lGeometry == null || lGeometry["type"].Value.Trim().ToLowerInvariant() != "zone")
-                {
-                    continue;
-                }
-
-                Zone lZone = lNode.MapObject as Zone;
-                Vector3[] lPolygon = lZone != null ? lZone.Polygon : Zone.ReadPolygon(lGeometry["coordinates"]);
-                if (lPolygon == null || lPolygon.Length < 3)
-                {
-                    continue;
-                }
-                lUrls.Add(lNode.Url);
-                mZones.Add(new ZoneInfo { Node = lNode, Polygon = lPolygon, Area = Mathf.Abs(SignedArea(lPolygon)) });
-            }
-        }
+        mZones = pNode.Select(lNode => lNode.MapObject).OfType<Zone>().Distinct().ToList();
         yield return null;
     }
 
-    /// <summary>
-    /// Zones answer queries only; nothing changes from frame to frame.
-    /// </summary>
     public void UpdateModule()
     {
-        // Nothing to do: the polygons are fixed once Setup has read them.
     }
 
     public void Activate()
     {
-        gameObject.SetActive(true);
     }
 
     public void Deactivate()
     {
-        gameObject.SetActive(false);
     }
 
     public bool SetMode(int pMode)
     {
-        switch (pMode)
-        {
-            case 0:
-                Activate();
-                return true;
-            case 1:
-                Deactivate();
-                return true;
-            default:
-                return false;
-        }
+        return true;
     }
 
-    /// <summary>
-    /// Zones are found by Url, the same in every language: nothing to change.
-    /// </summary>
     public void UpdateLanguage()
     {
-        // Nothing to do: the zones are found by Url, which no language changes.
     }
     #endregion
 
     #region publicFunction
 
     /// <summary>
-    /// The zone nodes sorted nearest first by horizontal (x, z) distance from pPoint to their
-    /// polygon (0 inside; among zones containing the point, the smallest first). Empty unless
-    /// pTerrainName is the terrain's GameObject name. pMaxDistance (world units) keeps the zones
-    /// within it, 0 for no limit; pInsideOnly keeps the zones containing the point.
+    /// The zone nodes on that terrain sorted nearest first by horizontal (x, z) distance from pPoint
+    /// to their polygon (0 inside), within pMaxDistance (0: no limit), only those containing the
+    /// point when pInsideOnly.
     /// </summary>
     public DataNode[] GetHorizontallyNearestZoneFromWorldPoint(Vector3 pPoint, string pTerrainName, float pMaxDistance, bool pInsideOnly)
     {
-        WorldManager lWorld = BaseApplication.GetInstance() != null ? BaseApplication.GetInstance().WorldMng : null;
-        if (lWorld == null || lWorld.TerrainObject == null || pTerrainName != lWorld.TerrainObject.name)
+        if (pTerrainName != BaseApplication.GetInstance().WorldMng.TerrainObject.name)
         {
             return new DataNode[0];
         }
-
-        List<KeyValuePair<float, ZoneInfo>> lFound = new List<KeyValuePair<float, ZoneInfo>>();
-        for (int i = 0; i < mZones.Count; i++)
-        {
-            float lDistance = HorizontalDistance(pPoint, mZones[i].Polygon);
-            if (pInsideOnly && lDistance > 0f)
-            {
-                continue;
-            }
-            if (pMaxDistance > 0f && lDistance > pMaxDistance)
-            {
-                continue;
-            }
-            lFound.Add(new KeyValuePair<float, ZoneInfo>(lDistance, mZones[i]));
-        }
-
-        return lFound.OrderBy(lPair => lPair.Key)
-                     .ThenBy(lPair => lPair.Value.Area)
-                     .Select(lPair => lPair.Value.Node)
-                     .ToArray();
+        return mZones.Select(lZone => new { lZone.Data, lDistance = HorizontalDistance(pPoint, lZone.Polygon) })
+            .Where(lZone => (pMaxDistance <= 0 || lZone.lDistance <= pMaxDistance) && (!pInsideOnly || lZone.lDistance == 0))
+            .OrderBy(lZone => lZone.lDistance).Select(lZone => lZone.Data).ToArray();
     }
     #endregion
 
@@ -150,63 +74,30 @@ public class ZoneModule : MonoBehaviour, IModule
     /// </summary>
     private static float HorizontalDistance(Vector3 pPoint, Vector3[] pPolygon)
     {
-        if (Contains(pPolygon, pPoint.x, pPoint.z))
-        {
-            return 0f;
-        }
-        float lBest = float.MaxValue;
-        for (int i = 0; i < pPolygon.Length; i++)
-        {
-            Vector3 lA = pPolygon[i];
-            Vector3 lB = pPolygon[(i + 1) % pPolygon.Length];
-            lBest = Mathf.Min(lBest, SegmentDistance(pPoint.x, pPoint.z, lA.x, lA.z, lB.x, lB.z));
-        }
-        return lBest;
-    }
-
-    /// <summary>
-    /// Even-odd rule on the (x, z) plane.
-    /// </summary>
-    private static bool Contains(Vector3[] pPolygon, float pX, float pZ)
-    {
         bool lInside = false;
+        float lBest = float.MaxValue;
         for (int i = 0, j = pPolygon.Length - 1; i < pPolygon.Length; j = i++)
         {
             Vector3 lA = pPolygon[i];
             Vector3 lB = pPolygon[j];
-            if ((lA.z > pZ) != (lB.z > pZ)
-                && pX < (lB.x - lA.x) * (pZ - lA.z) / (lB.z - lA.z) + lA.x)
+            // Even-odd rule on the (x, z) plane.
+            if ((lA.z > pPoint.z) != (lB.z > pPoint.z) && pPoint.x < (lB.x - lA.x) * (pPoint.z - lA.z) / (lB.z - lA.z) + lA.x)
             {
                 lInside = !lInside;
             }
+            lBest = Mathf.Min(lBest, SegmentDistance(pPoint.x, pPoint.z, lA.x, lA.z, lB.x, lB.z));
         }
-        return lInside;
+        return lInside ? 0f : lBest;
     }
 
     private static float SegmentDistance(float pX, float pZ, float pAx, float pAz, float pBx, float pBz)
     {
         float lDx = pBx - pAx;
         float lDz = pBz - pAz;
-        float lLengthSqr = lDx * lDx + lDz * lDz;
-        float lT = lLengthSqr > 0f ? Mathf.Clamp01(((pX - pAx) * lDx + (pZ - pAz) * lDz) / lLengthSqr) : 0f;
+        float lT = Mathf.Clamp01(((pX - pAx) * lDx + (pZ - pAz) * lDz) / (lDx * lDx + lDz * lDz));
         float lX = pAx + lT * lDx - pX;
         float lZ = pAz + lT * lDz - pZ;
         return Mathf.Sqrt(lX * lX + lZ * lZ);
-    }
-
-    /// <summary>
-    /// Shoelace formula on the (x, z) plane.
-    /// </summary>
-    private static float SignedArea(Vector3[] pPolygon)
-    {
-        float lSum = 0f;
-        for (int i = 0; i < pPolygon.Length; i++)
-        {
-            Vector3 lA = pPolygon[i];
-            Vector3 lB = pPolygon[(i + 1) % pPolygon.Length];
-            lSum += lA.x * lB.z - lB.x * lA.z;
-        }
-        return lSum * 0.5f;
     }
     #endregion
 }
