@@ -46,7 +46,7 @@ public class CameraManager : MonoBehaviour
     public bool alignmentCompleted = true;
 
     private Camera mCamera;
-    private Rect mRectView;
+    private Rect mSimulationRect;
     private Transform mTarget;
     private int mFollowSpeed;
     private Coroutine mMoveRoutine;
@@ -63,16 +63,12 @@ public class CameraManager : MonoBehaviour
     public Rect BaseRect { get; private set; }
 
     /// <summary>
-    /// The viewport for the simulation; setting it puts the Camera's viewport there.
+    /// The Camera's viewport: BaseRect, or the simulation's while a simulation runs.
     /// </summary>
     public Rect RectView
     {
-        get { return mRectView; }
-        set
-        {
-            mRectView = value;
-            mCamera.rect = value;
-        }
+        get { return mCamera.rect; }
+        set { mCamera.rect = value; }
     }
     #endregion
 
@@ -144,12 +140,12 @@ public class CameraManager : MonoBehaviour
     }
 
     /// <summary>
-    /// pRect is kept as RectView (the simulation's viewport), pBaseRect as BaseRect; the Camera
-    /// shows in BaseRect.
+    /// pRect is the viewport while a simulation runs (from AlignWithTrackBegining), pBaseRect the
+    /// one at start; the Camera shows in BaseRect.
     /// </summary>
     public void SetRectView(Rect pRect, Rect pBaseRect)
     {
-        mRectView = pRect;
+        mSimulationRect = pRect;
         BaseRect = pBaseRect;
         mCamera.rect = pBaseRect;
     }
@@ -193,11 +189,13 @@ public class CameraManager : MonoBehaviour
 
     /// <summary>
     /// Moves smoothly to follow_Position looking at follow_LookPosition (the simulation has set
-    /// them behind the walker); alignmentCompleted is false until the camera arrives.
+    /// them behind the walker) in the simulation's viewport; alignmentCompleted is false until the
+    /// camera arrives.
     /// </summary>
     public void AlignWithTrackBegining(Transform pTarget)
     {
         StopMove();
+        RectView = mSimulationRect;
         alignmentCompleted = false;
         mMoveRoutine = StartCoroutine(Moving(follow_Position, Quaternion.LookRotation(follow_LookPosition - follow_Position), Mode, cAlignDuration, true));
     }

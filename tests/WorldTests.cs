@@ -82,9 +82,10 @@ public class WorldTests
         string[] s = Regex.Split(lOut, "> screen\n").Skip(1).ToArray();
         Assert.Contains("mode Basic", w[1]);
         Assert.Contains("mode FollowTarget", w[2]);
-        // Following: the walker moves on, near the middle of the view.
+        // Following in the simulation's viewport: the walker moves on, near the middle of the view.
+        Assert.Contains("rect (x:0.35, y:0.30, width:0.50, height:0.50)", w[2]);
         Assert.NotEqual(At(w[2], "walker", "walker "), At(w[3], "walker", "walker "));
-        Near(At(w[3], "walker", " screen "), new[] { 1209.6f, 540f }, 40);
+        Near(At(w[3], "walker", " screen "), new[] { 1152f, 594f }, 40);
         Assert.Contains("Pause", s[0]);
         // Paused: the camera turns around the walker, which stays.
         Assert.Contains("mode RotateAround", w[5]);
@@ -104,6 +105,7 @@ public class WorldTests
         Assert.Equal(At(w[0], "camera", "camera "), At(w[8], "camera", "camera "));
         Assert.Equal(At(w[0], "camera", " rotation "), At(w[8], "camera", " rotation "));
         Assert.DoesNotContain("walker", w[8]);
+        Assert.Contains("rect (x:0.26, y:0.00, width:0.74, height:1.00)", w[8]);
         Assert.Contains("Demarrer", s[6]);
         Assert.Contains(";tour-lac;R1;" + Url + ";simulation;Tour du lac", Stats(lAssets));
     }
