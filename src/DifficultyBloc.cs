@@ -3,9 +3,10 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A difficulty rating: a label and a row of icons, the first ones "on", the rest "off".
-/// View: children "Label" (Text) and "Items" (Image, not drawn: its sprite, set by
-/// Style.ApplyDefault, stands in for a missing "on" sprite); the icons become children "Item"
-/// (Image) of Items, as high as Items, from the left.
+/// View: children "Label" (Text) and "Items" (Image, not drawn); the sprite that
+/// Style.ApplyDefault sets on Items of the "DifficultyBloc" view in Resources stands in for a
+/// missing "on" sprite; the icons become children "Item" (Image) of Items, as high as Items, from
+/// the left.
 /// </summary>
 public class DifficultyBloc : MonoBehaviour
 {
@@ -27,7 +28,7 @@ public class DifficultyBloc : MonoBehaviour
         lModel.enabled = false;
         if (pSpriteOn == null)
         {
-            pSpriteOn = lModel.sprite;
+            pSpriteOn = Resources.Load<GameObject>("DifficultyBloc").transform.Find("Items").GetComponent<Image>().sprite;
         }
 
         float lSize = lItems.rect.height;

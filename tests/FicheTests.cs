@@ -126,6 +126,8 @@ public class FicheTests
         Assert.Contains("Counter text=\"1 / 3\"", lOpen);
         Assert.Contains("Banner image=media/balisage_gr.png color=(0.85,0.1,0.1,1)", lOpen);
         Assert.Equal(5, Regex.Matches(lOpen, @"Item\[\d\] image").Count);
+        // No notation_icon in its style: the "Default_Rando" icon that Style.ApplyDefault set.
+        Assert.Contains("Item[0] image=media/notation.png", lOpen);
         Assert.Contains("Text text=\"Aller-retour\"", lOpen);
         Assert.Contains("Icon image=media/cyclo.png color=(0.1,0.6,0.2,1)", lOpen);
         Assert.Contains("Text text=\"12,5 km\"", lOpen);
