@@ -66,12 +66,14 @@ public class SimpleListMenu : MonoBehaviour, IMenu
     }
 
     /// <summary>
-    /// Saves the scroll position and destroys the list (at the end of the frame). The items'
-    /// OnClose do nothing and are not called: a list in a hidden tab could not run them.
+    /// Saves the scroll position, deselects the items (their map objects go back to normal) and
+    /// destroys the list (at the end of the frame). The items' OnClose do nothing and are not
+    /// called: a list in a hidden tab could not run them.
     /// </summary>
     public virtual IEnumerator OnClose()
     {
         saveScrollPositionByData[CurrentData] = GetComponentInParent<ScrollRect>().verticalNormalizedPosition;
+        Deselect(null);
         Destroy(gameObject);
         yield break;
     }

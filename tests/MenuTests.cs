@@ -124,7 +124,7 @@ public class MenuTests
     [Fact]
     public void J11_NodeWithoutMenuOpensItsParentListWithItSelected()
     {
-        string[] s = Run("press Home/Start;press IconMenuItem;press CityMenuItem;screen;world;press SquareMenuItem;world");
+        string[] s = Run("press Home/Start;press IconMenuItem;press CityMenuItem;screen;world;press SquareMenuItem;world;press HomeButton;press Home/Start;press IconMenuItem;world");
         Assert.Contains("ItemName text=\"Lac Bleu\"", s[4]);
         Assert.Contains("ItemName text=\"Lac Vert\"", s[4]);
         Assert.Contains("Title text=\"Lac Bleu\"", s[4]);
@@ -132,6 +132,8 @@ public class MenuTests
         Assert.Contains("lac-vert Point mode 0", s[5]);
         Assert.Contains("lac-bleu Point mode 0", s[7]);
         Assert.Contains("lac-vert Point mode 1", s[7]);
+        // The closed list put its selection back to normal.
+        Assert.Contains("lac-vert Point mode 0", s[11]);
     }
 
     [Fact]
