@@ -38,6 +38,10 @@ public class MultiTrack : Track
         foreach (Vector3[] lLine in lLines)
         {
             GameObject lLineObject = TrackBuilder.CreateTrack(lLine, Data.Behaviour.WorldStyle, this);
+            if (lLineObject == null)
+            {
+                continue;
+            }
             lLineObject.transform.SetParent(gameObject.transform);
             mLines.Add(lLineObject);
         }

@@ -64,6 +64,12 @@ public class Track : MapObject
         Vector3[] lPoints = ReadGroundPositions(pCoordinates);
         SetGeometry(lPoints, LengthOf(lPoints));
         gameObject = TrackBuilder.CreateTrack(this, Data.Behaviour.WorldStyle);
+        if (gameObject == null)
+        {
+            // TrackBuilder refused the points and logged it: the object has no line.
+            gameObject = new GameObject(Data.Url);
+            return;
+        }
         mLines.Add(gameObject);
 
         if (Data.Behaviour.WorldStyle.InfoExist("selector") && Data.Behaviour.WorldStyle.GetValue("selector").AsBool)

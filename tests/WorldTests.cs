@@ -177,6 +177,21 @@ public class WorldTests
     }
 
     [Fact]
+    public void J24_TracksTrackBuilderRefusesHaveNoLineAndTheOthersStart()
+    {
+        string lAssets = PlayerSession.CopyAssets("data/fr.json", d => d.Replace("[[45.901,6.101],[45.903,6.104],[45.906,6.105],[45.908,6.108],[45.905,6.111]]", "[[45.901,6.101]]")
+                                                                         .Replace(",[[45.907,6.11],[45.9085,6.106]]]", ",[[45.907,6.11]]]"));
+        string lOut = PlayerSession.Run("screen\npress Home/Start\npress TabButton[1]\nworld\n", lAssets);
+        Assert.Contains("[Error] Issue with  track : Tour du lac", lOut);
+        Assert.DoesNotContain("[Exception]", lOut);
+        Assert.Contains("Home image=", lOut);
+        string lWorld = Worlds(lOut)[0];
+        Assert.Matches("shown " + Url + " Track mode 0 .*\n  part " + Url + " at .*\\)\n", lWorld);
+        Assert.Single(Regex.Matches(lWorld, "part /ete/pratiquer/rando/circuit-cols .* mesh"));
+        Assert.Contains("shown /ete/pratiquer/rando/circuit-cols/col-nord Point", lWorld);
+    }
+
+    [Fact]
     public void J25_SelectorRunsAlongTheTrackAndStartsAgain()
     {
         string lOut = PlayerSession.Run("press Home/Start\npress TabButton[1]\n" + string.Concat(Enumerable.Repeat("world\nwait 1\n", 11)));
