@@ -188,7 +188,7 @@ public class Player
     }
 
     /// <summary>The camera, the shown map objects with their mode (a track's parts below it: name,
-    /// place, colour, line), the "you are here" marker (its foot, turn and height on screen), the
+    /// place, colour, line, scale), the "you are here" marker (its foot, turn and height on screen), the
     /// walker.</summary>
     static string World()
     {
@@ -209,7 +209,7 @@ public class Player
                     lText.AppendLine("  part " + t.name.Replace("(Clone)", "") + " at " + V(t.position) + " screen " + V((Vector2)lCam.WorldToScreenPoint(t.position))
                                      + (t.GetComponent<Renderer>() is Renderer r ? " color " + Colour(r.material.color) + (r.material.mainTexture != null ? " texture " + r.material.mainTexture.name : "") : "")
                                      + (t.GetComponent<MeshFilter>() is MeshFilter m && m.sharedMesh != null ? " mesh " + m.sharedMesh.vertices.Length : "")
-                                     + (t.GetComponent<LineRenderer>() is LineRenderer l ? " line " + l.positionCount : ""));
+                                     + (t.GetComponent<LineRenderer>() is LineRenderer l ? " line " + l.positionCount : "") + " scale " + V(t.lossyScale));
         }
         if (BaseApplication.GetModule(out YouAreHerePOI lHere) && lHere.transform.childCount > 0)
         {

@@ -111,9 +111,8 @@ public class POVModule : MonoBehaviour, IModule
     {
         if (mCamMng != null)
         {
-            // The yaw is truncated to an int, so 89.9 degrees gives 89 and will not match the 90
-            // key. Lookups hit only when the camera sits exactly on a stored angle.
-            return (int)mCamMng.transform.eulerAngles.y;
+            // The yaw is rounded to the nearest degree, so 89.9 gives the 90 key and 359.9 the 0 key.
+            return Mathf.RoundToInt(mCamMng.transform.eulerAngles.y) % 360;
         }
         return 0;
     }
@@ -285,12 +284,12 @@ public class POVModule : MonoBehaviour, IModule
     }
 
     /// <summary>
-    /// Only the overrides for the current yaw are written, and the file is truncated first.
+    /// The overrides of every yaw are written; the file is truncated first.
     /// </summary>
     public void WriteCamPosOverrides()
     {
         List<string> lData = new List<string>();
-        int camrotation = GetCamRotation();
+        foreach (int camrotation in camPositionsOverides.Keys)
         foreach (string lURL in camPositionsOverides[camrotation].Keys)
         {
             lData.Add(lURL + " " + camPositionsOverides[camrotation][lURL].x.ToString() + " " + camPositionsOverides[camrotation][lURL].y.ToString() + " " + camPositionsOverides[camrotation][lURL].z.ToString() + " " + camrotation);

@@ -106,12 +106,12 @@ public class ProfilElevationScript : MonoBehaviour
 			lMaxValSup = lMaxValSup + 50f;
 		}
 
-		// A flat route would give a zero span and divide by zero, so it falls back to the padded
-		// values.
+		// A flat route would give a zero span and divide by zero, so it falls back to 50 m on
+		// either side.
 		if(lMaxValSup - lMinValSup <= 0)
 		{
-			lMinValSup = Mathf.Max(0f, lMin - lDelta);
-			lMaxValSup = lMax + lDelta;
+			lMinValSup = Mathf.Max(0f, lMin - 50f);
+			lMaxValSup = lMax + 50f;
 		}
 		else if(((lMaxValSup - lMinValSup) / 2f) % 10f != 0)
 		{
@@ -171,9 +171,8 @@ public class ProfilElevationScript : MonoBehaviour
 
 	public void Setup()
 	{
-		// Integer division gives a scale of 0 on screens narrower than 1920 pixels and 1 up to
-		// 3839.
-		int lFactor = Screen.width / 1920;
+		// The chart scales with the screen width, 1 at 1920 pixels.
+		float lFactor = Screen.width / 1920f;
 
 		Transform lFrame = transform.Find("BackgroundSmartChart");
 

@@ -493,7 +493,7 @@ public class TabControl : MonoBehaviour
             var lParent = DataManager.GetInstance().GetNode(pURL.Substring(0, pURL.LastIndexOf('/')));
 
             // If the parent list is already open it is reused and only the selection changes.
-            if (lParent != null && lParent != mCurrentMenu.CurrentData)
+            if (lParent != null && (mCurrentMenu == null || lParent != mCurrentMenu.CurrentData))
             {
                 var lParentMenu = JalrobexMenu.CreateMenu(lParent, ContentZone);
 

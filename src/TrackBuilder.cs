@@ -24,8 +24,8 @@ public static class TrackBuilder
 
 
         /// <summary>
-        /// Filled by splitting the object name on the autoroute pattern; the first entry picks the
-        /// "autoroute" style.
+        /// Filled by splitting the object name on the autoroute pattern; the captured number (entry 1)
+        /// picks the "autoroute" style of that number.
         /// </summary>
         public string[] autorouteNumber = new string[1];
 
@@ -43,6 +43,10 @@ public static class TrackBuilder
             public int nbPoints = 1;
             public string placement = "regular";
             public string typeCircuit = "loop";
+            /// <summary>
+            /// The prefab's speed, or the style's override; the shared prefab keeps its own.
+            /// </summary>
+            public float move;
 
             /// <summary>
             /// Reads optional style keys prefixed by obj; missing keys keep the defaults above.
@@ -50,11 +54,16 @@ public static class TrackBuilder
             public void Init(Style pStyle, GameObject lObject, string obj)
             {
                 Object = lObject;
+                if (Object == null)
+                {
+                    return;
+                }
                 Infos = Object.GetComponent<TrackObjectInfos>();
                 if (Infos == null)
                 {
                     Infos = Object.AddComponent<TrackObjectInfos>();
                 }
+                move = Infos.move;
 
                 if(pStyle.InfoExist(obj + "_placement"))
                 {
@@ -74,7 +83,7 @@ public static class TrackBuilder
 
                 if(pStyle.InfoExist(obj + "_overrideSpeed"))
                 {
-                    Infos.move = pStyle.GetFloat(obj + "_overrideSpeed");
+                    move = pStyle.GetFloat(obj + "_overrideSpeed");
                 }
 
                 if (pStyle.InfoExist(obj + "_typeCircuit"))
@@ -181,7 +190,7 @@ public static class TrackBuilder
                         autorouteNumber = rex.Split(lName);
 
                         Material lMat = lAutorouteObject.GetComponent<MeshRenderer>().material;
-                        Style.ApplyOnMat(Style.GetStyle("autoroute" + autorouteNumber[0]), ref lMat);
+                        Style.ApplyOnMat(Style.GetStyle("autoroute" + autorouteNumber[1]), ref lMat);
                         return lAutorouteObject;
                     }
                     else
@@ -229,6 +238,10 @@ public static class TrackBuilder
             if (MiddleObj.Object != null && MiddleObj.Object.name == "ToDelete")
             {
                 GameObject.Destroy(MiddleObj.Object);
+            }
+            if (lPrefab != null && lPrefab.name == "ToDelete")
+            {
+                GameObject.Destroy(lPrefab);
             }
         }
     }
@@ -379,7 +392,7 @@ public static class TrackBuilder
             Transform goStart = GameObject.Instantiate(v.StartObj.Object, trackGameObject.transform).transform;
             goStart.localScale *= lScale;
             goStart.position = (points[0] + (Vector3.up * (v.StartObj.Infos.overrideHeight * lScale)));
-            checkInfos(trackGameObject,goStart, v.StartObj.Infos);
+            checkInfos(trackGameObject,goStart, v.StartObj.Infos, v.StartObj.move);
 
         }
         if (v.EndObj.Object != null && v.EndObj.Infos != null)
@@ -390,7 +403,7 @@ public static class TrackBuilder
             Transform goEnd = GameObject.Instantiate(v.EndObj.Object, Vector3.zero, t).transform;
             goEnd.localScale *= lScale;
             goEnd.position = (points[points.Length - 1] + (Vector3.up * (v.EndObj.Infos.overrideHeight * lScale)));
-            checkInfos(trackGameObject, goEnd, v.EndObj.Infos);
+            checkInfos(trackGameObject, goEnd, v.EndObj.Infos, v.EndObj.move);
         }
 
         if (v.MiddleObj.Object != null)
@@ -472,7 +485,7 @@ public static class TrackBuilder
     /// Parents the copy to the track, and when set, makes it selectable with the track's data or
     /// moving at a scaled speed.
     /// </summary>
-    private static void checkInfos(GameObject trackGameObject,Transform trackBuilding, TrackObjectInfos info)
+    private static void checkInfos(GameObject trackGameObject,Transform trackBuilding, TrackObjectInfos info, float move)
     {
         trackBuilding.SetParent(trackGameObject.transform);
 
@@ -484,10 +497,10 @@ public static class TrackBuilder
 
         }
 
-        if(info.move != 0)
+        if(move != 0)
         {
            MoveOnTrack mv = trackBuilding.gameObject.AddComponent<MoveOnTrack>();
-            mv.speed = info.move * BaseApplication.GetInstance().CoordSystem.Scale;
+            mv.speed = move * BaseApplication.GetInstance().CoordSystem.Scale;
         }
     }
     private static void Addbuilding(GameObject trackGameObject, Vector3[] points, Vector3 position, Vector3 lookAtPoint, TrackInfos.Track_Object track_Object, bool isSecond = false)
@@ -503,7 +516,7 @@ public static class TrackBuilder
 
         if(track_Object.Infos != null)
         {
-            checkInfos(trackGameObject, trackBuilding, track_Object.Infos);
+            checkInfos(trackGameObject, trackBuilding, track_Object.Infos, track_Object.move);
         }
 
         
@@ -550,9 +563,9 @@ public static class TrackBuilder
             start,
             Quaternion.LookRotation(end - start));
         lOne.transform.SetParent(trackGameObject.transform);
-        // The depth scale is reduced by the segment length, and only x and y are scaled by the map
+        // The depth scale is stretched by the segment length, and only x and y are scaled by the map
         // scale.
-        lOne.transform.localScale -= Vector3.forward * pD;
+        lOne.transform.localScale = Vector3.Scale(lOne.transform.localScale, new Vector3(1f, 1f, pD));
         lOne.transform.localScale = new Vector3(lOne.transform.localScale.x * lScale, lOne.transform.localScale.y * lScale, lOne.transform.localScale.z);
     }
 

@@ -22,6 +22,15 @@ public class VideoMenuItem : SimpleMenuItem, IMenu
         Url = pData.Url;
     }
 
+    void OnDestroy()
+    {
+        // The render target made in Init belongs to this item alone and goes with it.
+        if (player != null)
+        {
+            Destroy(player.targetTexture);
+        }
+    }
+
     public override void Select(DataNode pData)
     {
     }

@@ -134,6 +134,11 @@ public class MenuTests
         Assert.Contains("lac-vert Point mode 1", s[7]);
         // The closed list put its selection back to normal.
         Assert.Contains("lac-vert Point mode 0", s[11]);
+        // From home, where no list is open: a zone with no menu opens its parent's list.
+        string lAssets = PlayerSession.CopyAssets("data/fr.json", d => d.Replace("{\"id\":\"sud\",\"name\":\"Secteur sud\",\"behaviour\":{\"main\":\"FicheServiceBase\",", "{\"id\":\"sud\",\"name\":\"Secteur sud\",\"behaviour\":{"));
+        s = Run("tap 1500 500;screen;world", lAssets);
+        Assert.Contains("ItemName text=\"Secteur nord\"", s[2]);
+        Assert.Contains("secteurs/sud Zone mode 1", s[3]);
     }
 
     [Fact]

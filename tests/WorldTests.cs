@@ -111,6 +111,14 @@ public class WorldTests
     }
 
     [Fact]
+    public void J22_DraggingTheSliderWhilePlayingKeepsTheCameraBehindTheWalker()
+    {
+        string lWorld = Worlds(PlayerSession.Run(TourLac + "press Demarrer\nwait 2\ndown Slider\nslide Slider 0.7\nwait 2\nworld\n"))[0];
+        float[] lCamera = At(lWorld, "camera", "camera "), lWalker = At(lWorld, "walker", "walker ");
+        Assert.True(Math.Sqrt(lCamera.Zip(lWalker, (a, b) => (a - b) * (a - b)).Sum()) < 50, lWorld);
+    }
+
+    [Fact]
     public void J22_WalkStopsAtTheEndOrWhenThePageCloses()
     {
         string lOut = PlayerSession.Run(TourLac + "world\npress Demarrer\nwait 1\npress SpeedButton\npress SpeedButton\npress SpeedButton\npress SpeedButton\nwait 2\nworld\nscreen\n"
@@ -135,6 +143,11 @@ public class WorldTests
         Assert.Equal(new[] { "0 km", "0.3 km", "0.5 km", "0.8 km", "1 km", "1.3 km", "1.5 km", "1450 m", "1575 m", "1700 m", "1825 m", "1950 m" },
                      Regex.Matches(lOut, "ChartCaption.* text=\"([^\"]*)\"").Select(m => m.Groups[1].Value));
         Assert.Contains("Altitude text=\"1817m\"", lOut);
+        // A flat route at a multiple of 50 m still gets an axis range around it.
+        lAssets = PlayerSession.CopyAssets("terrain/terrain.json", s => s.Substring(0, s.IndexOf("altitudes")) + Regex.Replace(s.Substring(s.IndexOf("altitudes")), @"\d+(\.\d+)?", "1000"));
+        lOut = PlayerSession.Run(TourLac + "screen\n", lAssets);
+        Assert.Contains("ShaderChart curve (0 0.5) (0.23 0.5) (0.48 0.5) (0.71 0.5) (1 0.5)", lOut);
+        Assert.Contains("ChartCaption[11] text=\"1050 m\"", lOut);
     }
 
     [Fact]
@@ -157,7 +170,8 @@ public class WorldTests
         Assert.Equal(2, Regex.Matches(w[2], "part Pylon").Count);
         Assert.Equal(3, Regex.Matches(w[2], "part Chair").Count);
         Assert.NotEqual(All(w[2], "  part Chair")[0], All(w[3], "  part Chair")[0]);
-        Assert.Contains("  part Road", w[2]);
+        // The road is stretched along its segment; the sign takes the style of its number.
+        Assert.Contains(" scale (1 0.1 96.8)", w[2].Split("  part Road")[1].Split('\n')[0]);
         Assert.Matches("part Autoroute .* texture media/a41.png", w[2]);
     }
 
@@ -174,6 +188,23 @@ public class WorldTests
         string lAssets = PlayerSession.CopyAssets("config/styles.json", s => s.Replace("\"track_middleObject_placement\": \"regular\"", "\"track_middleObject_placement\": \"points\""));
         string lTrack = Worlds(PlayerSession.Run("press Home/Start\npress TabButton[1]\nworld\n", lAssets))[0].Split("shown /ete/pratiquer/rando/circuit-cols ")[0];
         Assert.Equal(5, Regex.Matches(lTrack, "part Flag").Count);
+    }
+
+    [Fact]
+    public void J24_AMissingDecorationIsSkippedAndASpeedOverrideStaysWithItsStyle()
+    {
+        string lAssets = PlayerSession.CopyAssets("config/styles.json", s => s.Replace("\"track_startObject\": \"Flag\",", "\"track_startObject\": \"Flag\", \"track_startObject_ab_name\": \"absent\",")
+            .Replace("\"selector\": false,", "\"selector\": false, \"track_moveableObject\": \"Chair\", \"track_moveableObject_overrideSpeed\": 0,"));
+        string lOut = PlayerSession.Run("press Home/Start\npress TabButton[1]\nworld\npress HomeButton\npress SeasonToggle\npress Home/Start\nworld\nwait 1\nworld\n", lAssets);
+        string[] w = Worlds(lOut);
+        Assert.DoesNotContain("[Exception]", lOut);
+        // The hike keeps its line, its end and middle flags, without the start flag.
+        Assert.Matches("part " + Url + " .* mesh 15", w[0]);
+        Assert.Equal(10, Regex.Matches(w[0].Split("shown /ete/pratiquer/rando/circuit-cols ")[0], "part Flag").Count);
+        // The circuit's chairs take the speed 0 of its style; the chairlift's, built later from the
+        // same view, still move.
+        Assert.Contains("  part Chair", w[0]);
+        Assert.NotEqual(All(w[1], "  part Chair")[0], All(w[2], "  part Chair")[0]);
     }
 
     [Fact]
@@ -224,15 +255,17 @@ public class WorldTests
         string lFolder = Path.Combine(Path.GetTempPath(), "kiosk-pov-" + Guid.NewGuid().ToString("N"));
         string lFile = Path.Combine(lFolder, "pov", "pov.txt");
         Directory.CreateDirectory(Path.GetDirectoryName(lFile));
-        File.WriteAllText(lFile, Url + " 10 200 30 0");
+        // A viewpoint saved for another yaw stays through every erase and save at this one.
+        File.WriteAllText(lFile, Url + " 10 200 30 0\n/ete 1 2 3 90");
         string lOut = RunIn(lFolder, TourLac + "world\nkey Delete\npress HomeButton\nwait 3\n" + TourLac + "world\n");
         string[] w = Worlds(lOut);
         Assert.Equal(new[] { 10f, 200f, 30f }, At(w[0], "camera", "camera "));
-        Assert.Equal("", File.ReadAllText(lFile));
+        Assert.Equal("/ete 1 2 3 90", File.ReadAllText(lFile));
         float[] lFramed = At(w[1], "camera", "camera ");
         Assert.NotEqual(new[] { 10f, 200f, 30f }, lFramed);
-        RunIn(lFolder, TourLac + "key Space\n");
-        string[] lSaved = File.ReadAllText(lFile).Split(' ');
+        Assert.DoesNotContain("[Exception]", RunIn(lFolder, TourLac + "key Delete\nkey Space\n"));
+        Assert.Contains("/ete 1 2 3 90", File.ReadAllLines(lFile));
+        string[] lSaved = File.ReadAllLines(lFile).Single(l => l.StartsWith(Url)).Split(' ');
         Assert.Equal(Url, lSaved[0]);
         Near(lSaved.Skip(1).Take(3).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray(), lFramed);
         Assert.Equal("0", lSaved[4]);
