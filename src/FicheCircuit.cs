@@ -221,8 +221,8 @@ public class FicheCircuit : MonoBehaviour, IMenu
             if(lInfoStyle != null)
             {
                 Sprite lBadgeSprite = lInfoStyle.GetSprite("icon");
-                // This text is always read from the French key, whatever the current language.
-                string lInfoText = lInfoStyle.GetString("info-fr");
+                // The current language's text, else the French one.
+                string lInfoText = lInfoStyle.GetString(lInfoStyle.InfoExist("info-" + LanguageManager.CurrentLanguage) ? "info-" + LanguageManager.CurrentLanguage : "info-fr");
                 Color lColor = Color.white;
                 if(lInfoStyle.InfoExist("icon-color"))
                 {
@@ -312,8 +312,7 @@ public class FicheCircuit : MonoBehaviour, IMenu
         Dictionary<string, Sprite> lLabelList = new Dictionary<string, Sprite>();
         JSONNode lData2 = CurrentData.ContentNode["labels"];
         // Labels whose style lacks an icon or text are skipped. The shown text is the
-        // current-language variant when present. Two labels resolving to the same text make Add
-        // throw.
+        // current-language variant when present. Two labels resolving to the same text show once.
         for(int i=0;i<lData2.Count;++i)
         {
             Style lLabelStyle = Style.GetStyle(lData2[i]);
@@ -325,7 +324,7 @@ public class FicheCircuit : MonoBehaviour, IMenu
                 {
                     lTextLabel = lLabelStyle.GetString(lTextLa);
                 }
-                lLabelList.Add(lTextLabel, lLabelStyle.GetSprite("icon"));
+                lLabelList[lTextLabel] = lLabelStyle.GetSprite("icon");
             }
         }
         lImageAndTextGrid.SetInfos(lLabelList);

@@ -73,8 +73,9 @@ public class FicheRando : MonoBehaviour, IMenu
                         lImages.Add(MediaManager.GetInstance().GetTexture(this.CurrentData.ContentNode["images"][i].Value));
                     }
                     // Yielding after each item spreads media loading over frames instead of
-                    // stalling one frame.
+                    // stalling one frame; a panel closed meanwhile ends the loading.
                     yield return null;
+                    if (lViewer == null) yield break;
                 }
                 // The viewer gets a fixed height of 281 only in the multi-item case; the
                 // single-photo case sizes itself through the LayoutElement above.
@@ -290,7 +291,7 @@ public class FicheRando : MonoBehaviour, IMenu
                 if ((style4 != null) && (style4 != null))
                 {
                     Sprite cSprite = style4.GetSprite("icon");
-                    string cText = style4.GetString("info-fr");
+                    string cText = style4.GetString(style4.InfoExist("info-" + LanguageManager.CurrentLanguage) ? "info-" + LanguageManager.CurrentLanguage : "info-fr");
                     Color cColor = Color.white;
                     if (style4.InfoExist("icon-color"))
                     {
@@ -416,9 +417,8 @@ public class FicheRando : MonoBehaviour, IMenu
                     {
                         str10 = style5.GetString(s);
                     }
-                    // Dictionary.Add throws if two labels resolve to the same text, so each
-                    // label's text must be unique within one route.
-                    cBlocs.Add(str10, style5.GetSprite("icon"));
+                    // Two labels with the same text show once, with the last one's icon.
+                    cBlocs[str10] = style5.GetSprite("icon");
                 }
             }
             bloc10.SetInfos(cBlocs);

@@ -159,9 +159,8 @@ public class FicheServiceBase : MonoBehaviour, IMenu
                 {
                     string lText = lLabelStyle.GetString("text_label");
 
-                    // Dictionary.Add throws on a duplicate key, so two labels with the same text
-                    // stop the loop at the second one.
-                    lMap.Add(lText, lLabelStyle.GetSprite("label_icon"));
+                    // Two labels with the same text show once, with the last one's icon.
+                    lMap[lText] = lLabelStyle.GetSprite("label_icon");
                 }
             }
 
@@ -199,6 +198,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu
         {
             Destroy(lNotationLayout.GetChild(i).gameObject);
         }
+        lNotationLayout.DetachChildren();
 
         if (CurrentData.ContentNode[cNotationTag] != null)
         {
@@ -225,8 +225,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu
 
         lName.color = TextColor;
         lType.color = TextColor;
-        // Destroy is deferred to the end of the frame, so childCount still counts the destroyed
-        // icons here. The layout can therefore stay visible when the notation is zero.
+        // The old icons were detached above, so childCount counts only the new ones.
         lNotationLayout.gameObject.SetActive(lNotationLayout.childCount != 0);
     }
 

@@ -141,7 +141,7 @@ public class Selector : MonoBehaviour
             lPercFraq -= dummySegLengths[lS - 1];
             lPercFraq /= dummySegLengths[lS] - dummySegLengths[lS - 1];
         }
-        else
+        else if (dummySegLengths[0] > 0)
         {
             lPercFraq /= dummySegLengths[0];
         }

@@ -319,6 +319,7 @@ public class SimulationModule : MonoBehaviour, IModule
 
     float viewDistance = 0;
     float lookAtDistance = 0;
+    bool scrubbing;
 
     public void UpdateModule()
     {
@@ -348,12 +349,15 @@ public class SimulationModule : MonoBehaviour, IModule
         {
             if (sliderValue < 0f)
             {
+                // Once the slider is let go, the speed's own smoothing comes back.
+                if (scrubbing) SetSpeedFactor(speedFactor);
                 MoveWalker();
             }
             else
             {
                 MoveWalker_Selection();
             }
+            scrubbing = sliderValue >= 0f;
         }
 
         sliderScript.setAltitude((int)GetTargetAltitudeInMeters());

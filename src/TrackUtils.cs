@@ -48,8 +48,10 @@ public class TrackUtils
         Vector3 lFrom = track[lSeg];
         Vector3 lTo = track[lSeg + 1];
         pDirection = (lTo - lFrom).normalized;
-        // Lerp clamps, so a fraction past either end holds at that end.
-        return Vector3.Lerp(lFrom, lTo, (pFrac * TotalLength - lStart) / (mSegLengths[lSeg] - lStart));
+        // Lerp clamps, so a fraction past either end holds at that end; a segment of no length
+        // gives its first point.
+        float lLength = mSegLengths[lSeg] - lStart;
+        return Vector3.Lerp(lFrom, lTo, lLength > 0 ? (pFrac * TotalLength - lStart) / lLength : 0f);
     }
 
     /// <summary>

@@ -92,6 +92,7 @@ namespace UnityEngine
             if (p != null) p.mChildren.Add(this);
         }
 
+        public void DetachChildren() { foreach (Transform c in mChildren.ToArray()) c.SetParent(null); }
         public void SetAsFirstSibling() { if (mParent != null) { mParent.mChildren.Remove(this); mParent.mChildren.Insert(0, this); } }
         public void SetAsLastSibling() { if (mParent != null) { mParent.mChildren.Remove(this); mParent.mChildren.Add(this); } }
 
