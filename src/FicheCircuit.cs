@@ -86,9 +86,9 @@ public class FicheCircuit : MonoBehaviour, IMenu
         }
 
         // Name
-        Text lNameAccueilPage = transform.Find("TitleLine/Title").GetComponent<Text>();
-        lNameAccueilPage.text = lData.Name;
-        lNameAccueilPage.color = lFontColor;
+        Text lTitle = transform.Find("TitleLine/Title").GetComponent<Text>();
+        lTitle.text = lData.Name;
+        lTitle.color = lFontColor;
 
         RectTransform lBlocs = transform.Find("FirstLine").GetComponent<RectTransform>();
         
@@ -97,10 +97,10 @@ public class FicheCircuit : MonoBehaviour, IMenu
         JSONNode lJsonBalisage = CurrentData.ContentNode["balisage"];
         if(lJsonBalisage != null && lJsonBalisage.Count > 0)
         {
-            string lBalisageTitle = (string)lJsonBalisage["title"];
-            Sprite lBaliseIcon = MediaManager.GetInstance().GetSprite((string)lJsonBalisage["icon"]);
+            string lBalisageTitle = lJsonBalisage["title"];
+            Sprite lBaliseIcon = MediaManager.GetInstance().GetSprite(lJsonBalisage["icon"]);
             Sprite lBaliseBanner = CurrentData.Behaviour.MainStyle.GetSprite("type_balisage");
-            string lBaliseColor = (string)lJsonBalisage["color"];
+            string lBaliseColor = lJsonBalisage["color"];
             Color lColor = Color.white;
             // A colour written with parentheses is parsed directly; any other value is treated as
             // a style name that supplies both the colour and the banner sprite.
@@ -141,7 +141,7 @@ public class FicheCircuit : MonoBehaviour, IMenu
         {
             Sprite lNoteSprite = CurrentData.Behaviour.MainStyle.GetSprite("notation_icon");
             Sprite lNoteSpriteOff = CurrentData.Behaviour.MainStyle.GetSprite("notation_icon_off");
-            string lLabel = (string)lJsonDiff["text"];
+            string lLabel = lJsonDiff["text"];
             int lNoteOn = lJsonDiff["value"].AsInt;
             // Difficulty is rated out of 4 unless the content gives max_value.
             int lMax = 4;
@@ -157,7 +157,7 @@ public class FicheCircuit : MonoBehaviour, IMenu
         }
         
         // trajet style
-        ImageAndTextBloc lImageAndTextBlocPubli = lBlocs.Find("TypeTrajet_ImageAndTextEntry").GetComponent<ImageAndTextBloc>();
+        ImageAndTextBloc lTrajetBloc = lBlocs.Find("TypeTrajet_ImageAndTextEntry").GetComponent<ImageAndTextBloc>();
         Style lTrajetStyle = Style.GetStyle("typeTrajet");
         if(CurrentData.ContentNode["type_trajet"] != null)
         {
@@ -180,15 +180,15 @@ public class FicheCircuit : MonoBehaviour, IMenu
                     lSprite = lTrajetStyle.GetSprite("boucle");
                     break;
             }
-            lImageAndTextBlocPubli.SetInfos(lSprite,lText);
+            lTrajetBloc.SetInfos(lSprite,lText);
         }
         else
         {
-            lImageAndTextBlocPubli.gameObject.SetActive(false);
+            lTrajetBloc.gameObject.SetActive(false);
         }
         
-        // Publi
-        ImageAndTextBloc lImageAndTextBlocPubliType = lBlocs.Find("TypeCyclo_ImageAndTextEntry").GetComponent<ImageAndTextBloc>();
+        // velo type
+        ImageAndTextBloc lVeloBloc = lBlocs.Find("TypeCyclo_ImageAndTextEntry").GetComponent<ImageAndTextBloc>();
         if(CurrentData.ContentNode["type_velo"] != null)
         {
             string lType;
@@ -206,11 +206,11 @@ public class FicheCircuit : MonoBehaviour, IMenu
                     lBadgeSprite = lTrajetStyle.GetSprite("type_velo_cyclo");
                     break;
             }
-            lImageAndTextBlocPubliType.SetInfos(lBadgeSprite,lDescText);
+            lVeloBloc.SetInfos(lBadgeSprite,lDescText);
         }
         else
         {
-            lImageAndTextBlocPubliType.gameObject.SetActive(false);
+            lVeloBloc.gameObject.SetActive(false);
         }
 
         // A type_info style overrides the bike type entry and reactivates it even if it was hidden
@@ -228,8 +228,8 @@ public class FicheCircuit : MonoBehaviour, IMenu
                 {
                     lColor = lInfoStyle.GetColor("icon-color");
                 }
-                lImageAndTextBlocPubliType.SetInfos(lBadgeSprite, lInfoText, lColor);
-                lImageAndTextBlocPubliType.gameObject.SetActive(true);
+                lVeloBloc.SetInfos(lBadgeSprite, lInfoText, lColor);
+                lVeloBloc.gameObject.SetActive(true);
             }
         }
 
@@ -310,19 +310,19 @@ public class FicheCircuit : MonoBehaviour, IMenu
 
         ImageAndTextGridBloc lImageAndTextGrid = transform.GetComponentInChildren<ImageAndTextGridBloc>();
         Dictionary<string, Sprite> lLabelList = new Dictionary<string, Sprite>();
-        JSONNode lData2 = CurrentData.ContentNode["labels"];
+        JSONNode lJsonLabels = CurrentData.ContentNode["labels"];
         // Labels whose style lacks an icon or text are skipped. The shown text is the
         // current-language variant when present. Two labels resolving to the same text show once.
-        for(int i=0;i<lData2.Count;++i)
+        for(int i=0;i<lJsonLabels.Count;++i)
         {
-            Style lLabelStyle = Style.GetStyle(lData2[i]);
+            Style lLabelStyle = Style.GetStyle(lJsonLabels[i]);
             if(lLabelStyle != null && lLabelStyle.InfoExist("icon") && lLabelStyle.InfoExist("text"))
             {
                 string lTextLabel = lLabelStyle.GetString("text");
-                string lTextLa = "text-"+LanguageManager.CurrentLanguage;
-                if(lLabelStyle.InfoExist(lTextLa))
+                string lLanguageKey = "text-"+LanguageManager.CurrentLanguage;
+                if(lLabelStyle.InfoExist(lLanguageKey))
                 {
-                    lTextLabel = lLabelStyle.GetString(lTextLa);
+                    lTextLabel = lLabelStyle.GetString(lLanguageKey);
                 }
                 lLabelList[lTextLabel] = lLabelStyle.GetSprite("icon");
             }
@@ -400,9 +400,9 @@ public class FicheCircuit : MonoBehaviour, IMenu
                         LayoutElement lLayoutelement = lImageObj.gameObject.AddComponent<LayoutElement>();
                         // Scales the photo to a fixed 500 width keeping the aspect ratio, e.g. a
                         // 1000x600 texture gives 500*600/1000 = 300. The product and division are
-                        // integer arithmetic, so the height is truncated before the float cast; a
+                        // integer arithmetic, so the height is truncated before it becomes a float; a
                         // zero-width texture would throw here.
-                        lLayoutelement.preferredHeight = (float)(500 * lImageObj.texture.height / lImageObj.texture.width);
+                        lLayoutelement.preferredHeight = 500 * lImageObj.texture.height / lImageObj.texture.width;
                         lLayoutelement.preferredWidth = 500f;
                         
                     }
@@ -467,7 +467,7 @@ public class FicheCircuit : MonoBehaviour, IMenu
         // so the offsets are reset to exact zero afterwards.
         while(lTime < 1)
         {
-            lTime = (Time.time - lStartTime) / 0.2f;;
+            lTime = (Time.time - lStartTime) / 0.2f;
             RectTr.offsetMin = Vector2.Lerp(new Vector2(-500, 0), Vector2.zero, lTime);
             RectTr.offsetMax = Vector2.Lerp(new Vector2(-500, 0), Vector2.zero, lTime);
             yield return null;
@@ -482,7 +482,7 @@ public class FicheCircuit : MonoBehaviour, IMenu
         float lTime = 0;
         while(lTime < 1)
         {
-            lTime = (Time.time - lStartTime) / 0.2f;;
+            lTime = (Time.time - lStartTime) / 0.2f;
             RectTr.offsetMin = Vector2.Lerp(Vector2.zero, new Vector2(-500, 0), lTime);
             RectTr.offsetMax = Vector2.Lerp(Vector2.zero, new Vector2(-500, 0), lTime);
             yield return null;
@@ -493,14 +493,14 @@ public class FicheCircuit : MonoBehaviour, IMenu
         // Undoes the registrations made in Init before the object is destroyed. Unset is called
         // even when simulation or mail was not enabled for this node.
         if(BaseApplication.GetModule<SimulationModule>(out SimulationModule lModule))
-            lModule.UnsetTrack(this.CurrentData);
+            lModule.UnsetTrack(CurrentData);
 
         if(BaseApplication.GetModule<DownloadModule>(out DownloadModule lModuleDownload))
-            lModuleDownload.UnsetData(this.CurrentData);
+            lModuleDownload.UnsetData(CurrentData);
         
         // Destroying this object ends the sheet's life; reopening needs a new instance and a new
         // Init.
-        GameObject.Destroy(this.gameObject);
+        GameObject.Destroy(gameObject);
         yield return null;
     }
 

@@ -1,8 +1,8 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using SimpleJSON;
 
 public class FicheRando : MonoBehaviour, IMenu
 {
@@ -27,50 +27,50 @@ public class FicheRando : MonoBehaviour, IMenu
 
     private IEnumerator SetPhotoAndVideo()
     {
-        ImageViewer lViewer = base.GetComponentInChildren<ImageViewer>();
-        RawImage component = base.transform.Find("Photo").GetComponent<RawImage>();
-        if (this.CurrentData.ContentNode["images"] != null)
+        ImageViewer lViewer = GetComponentInChildren<ImageViewer>();
+        RawImage lImageObj = transform.Find("Photo").GetComponent<RawImage>();
+        if (CurrentData.ContentNode[cImagesTag] != null)
         {
-            if (this.CurrentData.ContentNode["images"].Count == 1)
+            if (CurrentData.ContentNode[cImagesTag].Count == 1)
             {
                 lViewer.gameObject.SetActive(false);
-                if (this.CurrentData.ContentNode["images"] != null)
+                if (CurrentData.ContentNode[cImagesTag] != null)
                 {
-                    component.texture = MediaManager.GetInstance().GetTexture(this.CurrentData.ContentNode["images"][0]);
-                    if (component.texture != null)
+                    lImageObj.texture = MediaManager.GetInstance().GetTexture(CurrentData.ContentNode[cImagesTag][0]);
+                    if (lImageObj.texture != null)
                     {
-                        component.gameObject.SetActive(true);
-                        LayoutElement element = component.gameObject.AddComponent<LayoutElement>();
+                        lImageObj.gameObject.SetActive(true);
+                        LayoutElement lLayoutElement = lImageObj.gameObject.AddComponent<LayoutElement>();
                         // Integer arithmetic keeps the 500-wide box at the texture's aspect ratio,
                         // truncated: an 800x600 texture gives 500*600/800 = 375.
-                        element.preferredHeight = (float) ((500 * component.texture.height) / component.texture.width);
-                        element.preferredWidth = 500f;
+                        lLayoutElement.preferredHeight = (500 * lImageObj.texture.height) / lImageObj.texture.width;
+                        lLayoutElement.preferredWidth = 500f;
                     }
                     else
                     {
-                        component.gameObject.SetActive(false);
+                        lImageObj.gameObject.SetActive(false);
                     }
                 }
                 else
                 {
-                    component.gameObject.SetActive(false);
+                    lImageObj.gameObject.SetActive(false);
                 }
             }
-            else if (this.CurrentData.ContentNode["images"].Count > 1)
+            else if (CurrentData.ContentNode[cImagesTag].Count > 1)
             {
-                component.gameObject.SetActive(false);
+                lImageObj.gameObject.SetActive(false);
                 lViewer.gameObject.SetActive(true);
                 List<string> lVideos = new List<string>();
                 List<Texture2D> lImages = new List<Texture2D>();
-                for (int i = 0; i < this.CurrentData.ContentNode["images"].Count; i++)
+                for (int i = 0; i < CurrentData.ContentNode[cImagesTag].Count; i++)
                 {
-                    if (MediaManager.GetInstance().IsVideo(this.CurrentData.ContentNode["images"][i]))
+                    if (MediaManager.GetInstance().IsVideo(CurrentData.ContentNode[cImagesTag][i]))
                     {
-                        lVideos.Add(MediaManager.GetInstance().GetVideo(this.CurrentData.ContentNode["images"][i].Value));
+                        lVideos.Add(MediaManager.GetInstance().GetVideo(CurrentData.ContentNode[cImagesTag][i].Value));
                     }
                     else
                     {
-                        lImages.Add(MediaManager.GetInstance().GetTexture(this.CurrentData.ContentNode["images"][i].Value));
+                        lImages.Add(MediaManager.GetInstance().GetTexture(CurrentData.ContentNode[cImagesTag][i].Value));
                     }
                     // Yielding after each item spreads media loading over frames instead of
                     // stalling one frame; a panel closed meanwhile ends the loading.
@@ -85,13 +85,13 @@ public class FicheRando : MonoBehaviour, IMenu
             else
             {
                 lViewer.gameObject.SetActive(false);
-                component.gameObject.SetActive(false);
+                lImageObj.gameObject.SetActive(false);
             }
         }
         else
         {
             lViewer.gameObject.SetActive(false);
-            component.gameObject.SetActive(false);
+            lImageObj.gameObject.SetActive(false);
         }
     }
 
@@ -103,325 +103,323 @@ public class FicheRando : MonoBehaviour, IMenu
     {
         // Calling Init again with the same node does nothing, so the panel is not rebuilt or
         // re-registered with the modules.
-        if (this.CurrentData != pData)
+        if (CurrentData != pData)
         {
-            this.CurrentData = pData;
-            this.RectTr = base.GetComponent<RectTransform>();
-            this.RectTr.SetParent(pParent);
+            CurrentData = pData;
+            RectTr = GetComponent<RectTransform>();
+            RectTr.SetParent(pParent);
             // The panel is placed 500 units to the left, off screen; OnOpen slides it in from
             // there.
-            this.RectTr.offsetMin = new Vector2(-500f, 0f);
-            this.RectTr.offsetMax = new Vector2(-500f, 0f);
-            this.RectTr.localScale = Vector3.one;
-            Color white = Color.white;
-            Color black = new Color(0f, 0f, 0f);
-            Color cTextBlocColor = Color.white;
-            float a = 1f;
-            Style style = Style.GetStyle("default");
-            if (style.InfoExist("Fiche_background_color"))
+            RectTr.offsetMin = new Vector2(-500f, 0f);
+            RectTr.offsetMax = new Vector2(-500f, 0f);
+            RectTr.localScale = Vector3.one;
+            Color lBGColor = Color.white;
+            Color lFontColor = new Color(0f, 0f, 0f);
+            Color lBlocColor = Color.white;
+            float lAlpha = 1f;
+            Style lStyle = Style.GetStyle("default");
+            if (lStyle.InfoExist("Fiche_background_color"))
             {
-                white = style.GetColor("Fiche_background_color");
-                if (style.InfoExist("Fiche_text_color"))
+                lBGColor = lStyle.GetColor("Fiche_background_color");
+                if (lStyle.InfoExist("Fiche_text_color"))
                 {
-                    black = style.GetColor("Fiche_text_color");
+                    lFontColor = lStyle.GetColor("Fiche_text_color");
                 }
                 if (pData.Behaviour.MainStyle.InfoExist("Fiche_textBloc_color"))
                 {
-                    cTextBlocColor = pData.Behaviour.MainStyle.GetColor("Fiche_textBloc_color");
+                    lBlocColor = pData.Behaviour.MainStyle.GetColor("Fiche_textBloc_color");
                 }
-                base.GetComponentInChildren<Image>().color = white;
+                GetComponentInChildren<Image>().color = lBGColor;
                 // This alpha is reused for the info block's background, so both stay equally
                 // transparent. It stays 1 when the style sets no background color.
-                a = white.a;
+                lAlpha = lBGColor.a;
             }
             // The coroutine runs on CoroutineObject rather than on this panel, so media loading
             // continues across frames while the rest of Init fills the text synchronously.
-            CoroutineObject.GetInstance().StartCoroutine(this.SetPhotoAndVideo());
-            DataNode currentData = this.CurrentData;
+            CoroutineObject.GetInstance().StartCoroutine(SetPhotoAndVideo());
             // Simulation is enabled when the flag is missing or true; only an explicit false skips
             // it.
-            if (((currentData.FunctionNode["simulation"] == null) || currentData.FunctionNode["simulation"].AsBool) && BaseApplication.GetModule<SimulationModule>(out SimulationModule module))
+            if (((CurrentData.FunctionNode["simulation"] == null) || CurrentData.FunctionNode["simulation"].AsBool) && BaseApplication.GetModule<SimulationModule>(out SimulationModule lSimulation))
             {
-                module.SetTrack(currentData);
+                lSimulation.SetTrack(CurrentData);
             }
-            DownloadModule dModule = null;
-            if (BaseApplication.GetModule<DownloadModule>(out dModule))
+            if (BaseApplication.GetModule<DownloadModule>(out DownloadModule lDownload))
             {
                 // Every module registered here is unregistered in OnClose with the same node.
-                dModule.SetData(pData);
+                lDownload.SetData(pData);
             }
-            Text component = base.transform.Find("TitleLine/Title").GetComponent<Text>();
-            component.text = currentData.Name;
-            component.color = black;
-            RectTransform transform = base.transform.Find("FirstLine").GetComponent<RectTransform>();
-            BalisageBloc componentInChildren = transform.GetComponentInChildren<BalisageBloc>();
-            SimpleJSON.JSONNode node = this.CurrentData.ContentNode["balisage"];
-            if (((node != null) && (node.Count != 0)) && (node != null))
+            Text lTitle = transform.Find("TitleLine/Title").GetComponent<Text>();
+            lTitle.text = CurrentData.Name;
+            lTitle.color = lFontColor;
+            RectTransform lBlocs = transform.Find("FirstLine").GetComponent<RectTransform>();
+            BalisageBloc lBalise = lBlocs.GetComponentInChildren<BalisageBloc>();
+            JSONNode lJsonBalisage = CurrentData.ContentNode["balisage"];
+            if ((lJsonBalisage != null) && (lJsonBalisage.Count != 0))
             {
-                string title = "";
-                if (node["title"] != null)
+                string lBalisageTitle = "";
+                if (lJsonBalisage["title"] != null)
                 {
-                    title = (string) node["title"];
+                    lBalisageTitle = lJsonBalisage["title"];
                 }
-                Sprite icon = null;
-                if (node["icon"] != null)
+                Sprite lBaliseIcon = null;
+                if (lJsonBalisage["icon"] != null)
                 {
-                    icon = MediaManager.GetInstance().GetSprite((string) node["icon"]);
+                    lBaliseIcon = MediaManager.GetInstance().GetSprite(lJsonBalisage["icon"]);
                 }
-                Sprite cADTexture = this.CurrentData.Behaviour.MainStyle.GetSprite("type_balisage");
+                Sprite lBaliseBanner = CurrentData.Behaviour.MainStyle.GetSprite("type_balisage");
                 // Waymarking stays white when neither a literal color nor a matching style is
                 // found.
-                Color? color = Color.white;
-                if (node["color"] != null)
+                Color lColor = Color.white;
+                if (lJsonBalisage["color"] != null)
                 {
-                    string str3 = (string) node["color"];
+                    string lBaliseColor = lJsonBalisage["color"];
                     // A value containing "(" is parsed as a literal color. Any other value is
                     // taken as a style name, and that style can also replace the waymark sprite.
-                    if (str3.Contains("("))
+                    if (lBaliseColor.Contains("("))
                     {
-                        color = new Color?(Utils.Str2Color(str3));
+                        lColor = Utils.Str2Color(lBaliseColor);
                     }
                     else
                     {
-                        Style style2 = Style.GetStyle(str3);
-                        if (style2 != null)
+                        Style lBaliseStyle = Style.GetStyle(lBaliseColor);
+                        if (lBaliseStyle != null)
                         {
-                            if (style2.InfoExist("color_balisage"))
+                            if (lBaliseStyle.InfoExist("color_balisage"))
                             {
-                                color = new Color?(style2.GetColor("color_balisage"));
+                                lColor = lBaliseStyle.GetColor("color_balisage");
                             }
                             else
                             {
-                                color = new Color?(style2.GetColor("color"));
+                                lColor = lBaliseStyle.GetColor("color");
                             }
-                            cADTexture = style2.GetSprite("type_balisage");
+                            lBaliseBanner = lBaliseStyle.GetSprite("type_balisage");
                         }
                     }
                 }
-                string text2 = "";
-                if (node["txt_icon"] != null)
+                string lOptTextIcon = "";
+                if (lJsonBalisage["txt_icon"] != null)
                 {
-                    text2 = node["txt_icon"].Value;
+                    lOptTextIcon = lJsonBalisage["txt_icon"].Value;
                 }
-                componentInChildren.SetInfos(title, cADTexture, icon, color, text2);
+                lBalise.SetInfos(lBalisageTitle, lBaliseBanner, lBaliseIcon, lColor, lOptTextIcon);
             }
             else
             {
-                componentInChildren.gameObject.SetActive(false);
+                lBalise.gameObject.SetActive(false);
             }
-            DifficultyBloc bloc2 = transform.GetComponentInChildren<DifficultyBloc>();
-            SimpleJSON.JSONNode node2 = this.CurrentData.ContentNode["difficulty"];
-            if (node2 != null)
+            DifficultyBloc lDiff = lBlocs.GetComponentInChildren<DifficultyBloc>();
+            JSONNode lJsonDiff = CurrentData.ContentNode["difficulty"];
+            if (lJsonDiff != null)
             {
-                Sprite cSpriteOn = this.CurrentData.Behaviour.MainStyle.GetSprite("notation_icon");
-                Sprite cSpriteOff = this.CurrentData.Behaviour.MainStyle.GetSprite("notation_icon_off");
-                string cLabel = (string) node2["text"];
-                int cIndex = node2["value"].AsInt;
+                Sprite lNoteSprite = CurrentData.Behaviour.MainStyle.GetSprite("notation_icon");
+                Sprite lNoteSpriteOff = CurrentData.Behaviour.MainStyle.GetSprite("notation_icon_off");
+                string lLabel = lJsonDiff["text"];
+                int lNoteOn = lJsonDiff["value"].AsInt;
                 // Difficulty is rated out of 4 unless max_value is given.
-                int cMaxValue = 4;
-                if (node2["max_value"] != null)
+                int lMax = 4;
+                if (lJsonDiff["max_value"] != null)
                 {
-                    cMaxValue = node2["max_value"].AsInt;
+                    lMax = lJsonDiff["max_value"].AsInt;
                 }
-                bloc2.SetInfos(cLabel, cSpriteOn, cSpriteOff, cIndex, cMaxValue);
+                lDiff.SetInfos(lLabel, lNoteSprite, lNoteSpriteOff, lNoteOn, lMax);
             }
             else
             {
-                bloc2.gameObject.SetActive(false);
+                lDiff.gameObject.SetActive(false);
             }
-            ImageAndTextBloc bloc3 = transform.Find("TypeTrajet_ImageAndTextEntry").GetComponent<ImageAndTextBloc>();
-            Style style3 = Style.GetStyle("typeTrajet");
-            if (this.CurrentData.ContentNode["type_trajet"] != null)
+            ImageAndTextBloc lTrajetBloc = lBlocs.Find("TypeTrajet_ImageAndTextEntry").GetComponent<ImageAndTextBloc>();
+            Style lTrajetStyle = Style.GetStyle("typeTrajet");
+            if (CurrentData.ContentNode["type_trajet"] != null)
             {
-                Sprite cTexture = null;
-                string str6 = LanguageManager.GetValue("TypeTrajet_Boucle");
+                Sprite lSprite = null;
+                string lText = LanguageManager.GetValue("TypeTrajet_Boucle");
                 // Any value other than the two one-way kinds, including unknown ones, is shown as
                 // a loop.
-                switch (this.CurrentData.ContentNode["type_trajet"].Value)
+                switch (CurrentData.ContentNode["type_trajet"].Value)
                 {
                     case "aller_simple":
-                        str6 = LanguageManager.GetValue("TypeTrajet_Simple");
-                        cTexture = style3.GetSprite("aller_simple");
+                        lText = LanguageManager.GetValue("TypeTrajet_Simple");
+                        lSprite = lTrajetStyle.GetSprite("aller_simple");
                         break;
 
                     case "aller_retour":
-                        str6 = LanguageManager.GetValue("TypeTrajet_AR");
-                        cTexture = style3.GetSprite("aller_retour");
+                        lText = LanguageManager.GetValue("TypeTrajet_AR");
+                        lSprite = lTrajetStyle.GetSprite("aller_retour");
                         break;
 
                     default:
-                        str6 = LanguageManager.GetValue("TypeTrajet_Boucle");
-                        cTexture = style3.GetSprite("boucle");
+                        lText = LanguageManager.GetValue("TypeTrajet_Boucle");
+                        lSprite = lTrajetStyle.GetSprite("boucle");
                         break;
                 }
-                bloc3.SetInfos(cTexture, str6);
+                lTrajetBloc.SetInfos(lSprite, lText);
             }
             else
             {
-                bloc3.gameObject.SetActive(false);
+                lTrajetBloc.gameObject.SetActive(false);
             }
-            ImageAndTextBloc bloc4 = transform.Find("TypeCyclo_ImageAndTextEntry").GetComponent<ImageAndTextBloc>();
-            if (this.CurrentData.ContentNode["type_velo"] != null)
+            ImageAndTextBloc lVeloBloc = lBlocs.Find("TypeCyclo_ImageAndTextEntry").GetComponent<ImageAndTextBloc>();
+            if (CurrentData.ContentNode["type_velo"] != null)
             {
-                Sprite sprite3;
-                string cText = LanguageManager.GetValue("TypeVelo_Cyclo");
+                Sprite lBadgeSprite;
+                string lDescText = LanguageManager.GetValue("TypeVelo_Cyclo");
                 // The match is exact and case-sensitive; every other value is shown as a road
                 // bike.
-                if (this.CurrentData.ContentNode["type_velo"].Value == "VTT")
+                if (CurrentData.ContentNode["type_velo"].Value == "VTT")
                 {
-                    cText = LanguageManager.GetValue("TypeVelo_VTT");
-                    sprite3 = style3.GetSprite("type_velo_vtt");
+                    lDescText = LanguageManager.GetValue("TypeVelo_VTT");
+                    lBadgeSprite = lTrajetStyle.GetSprite("type_velo_vtt");
                 }
                 else
                 {
-                    cText = LanguageManager.GetValue("TypeVelo_Cyclo");
-                    sprite3 = style3.GetSprite("type_velo_cyclo");
+                    lDescText = LanguageManager.GetValue("TypeVelo_Cyclo");
+                    lBadgeSprite = lTrajetStyle.GetSprite("type_velo_cyclo");
                 }
-                bloc4.SetInfos(sprite3, cText);
+                lVeloBloc.SetInfos(lBadgeSprite, lDescText);
             }
             else
             {
-                bloc4.gameObject.SetActive(false);
+                lVeloBloc.gameObject.SetActive(false);
             }
             // When the type_info style exists, it overwrites the bike-type entry and activates it,
             // even if type_velo was absent and the entry was hidden just above.
-            if (this.CurrentData.ContentNode["type_info"] != null)
+            if (CurrentData.ContentNode["type_info"] != null)
             {
-                Style style4 = Style.GetStyle(this.CurrentData.ContentNode["type_info"].Value);
-                if ((style4 != null) && (style4 != null))
+                Style lInfoStyle = Style.GetStyle(CurrentData.ContentNode["type_info"].Value);
+                if (lInfoStyle != null)
                 {
-                    Sprite cSprite = style4.GetSprite("icon");
-                    string cText = style4.GetString(style4.InfoExist("info-" + LanguageManager.CurrentLanguage) ? "info-" + LanguageManager.CurrentLanguage : "info-fr");
-                    Color cColor = Color.white;
-                    if (style4.InfoExist("icon-color"))
+                    Sprite lBadgeSprite = lInfoStyle.GetSprite("icon");
+                    string lInfoText = lInfoStyle.GetString(lInfoStyle.InfoExist("info-" + LanguageManager.CurrentLanguage) ? "info-" + LanguageManager.CurrentLanguage : "info-fr");
+                    Color lColor = Color.white;
+                    if (lInfoStyle.InfoExist("icon-color"))
                     {
-                        cColor = style4.GetColor("icon-color");
+                        lColor = lInfoStyle.GetColor("icon-color");
                     }
-                    bloc4.SetInfos(cSprite, cText, cColor);
-                    bloc4.gameObject.SetActive(true);
+                    lVeloBloc.SetInfos(lBadgeSprite, lInfoText, lColor);
+                    lVeloBloc.gameObject.SetActive(true);
                 }
             }
             // This runs only after every FirstLine child has been shown or hidden, including the
             // type_info override above. The grid uses three columns when exactly three children
             // are active and two otherwise, so any block activated later would not be counted.
-            CustomGridLayout gridLayout = transform.GetComponent<CustomGridLayout>();
-            int num = 0;
-            for (int i = 0; i < transform.childCount; i++)
+            CustomGridLayout lLayout = lBlocs.GetComponent<CustomGridLayout>();
+            int lNumChildrenActive = 0;
+            for (int i = 0; i < lBlocs.childCount; i++)
             {
-                if (transform.GetChild(i).gameObject.activeSelf)
+                if (lBlocs.GetChild(i).gameObject.activeSelf)
                 {
-                    num++;
+                    lNumChildrenActive++;
                 }
             }
-            if (num == 3)
+            if (lNumChildrenActive == 3)
             {
-                gridLayout.constraintCount = 3;
+                lLayout.constraintCount = 3;
             }
             else
             {
-                gridLayout.constraintCount = 2;
+                lLayout.constraintCount = 2;
             }
-            InfosRandoBloc cBloc = base.GetComponentInChildren<InfosRandoBloc>();
+            InfosRandoBloc lInfosRandoBloc = GetComponentInChildren<InfosRandoBloc>();
             // The decimal point becomes a comma, so "12.5" shows as "12,5". A distance of exactly
             // "0" counts as missing, so the track's own distance can take its place.
-            string cDist = currentData.ContentNode["distance"].Value.Replace('.', ',');
-            if (cDist.Equals("0"))
+            string lDistance = CurrentData.ContentNode["distance"].Value.Replace('.', ',');
+            if (lDistance.Equals("0"))
             {
-                cDist = "";
+                lDistance = "";
             }
-            if (string.IsNullOrEmpty(cDist) && ((this.CurrentData.MapObject is Track) && ((this.CurrentData.MapObject as Track).Distance != 0f)))
+            if (string.IsNullOrEmpty(lDistance) && ((CurrentData.MapObject is Track) && ((CurrentData.MapObject as Track).Distance != 0f)))
             {
                 // The fallback is formatted with one decimal in the current culture, so 12.46
                 // shows as "12.5" or "12,5" depending on the device settings.
-                cDist = (this.CurrentData.MapObject as Track).Distance.ToString("0.0");
+                lDistance = (CurrentData.MapObject as Track).Distance.ToString("0.0");
             }
-            string cETPUnity = "km";
-            string cDura = currentData.ContentNode["duree_chaine"].Value;
-            if (string.IsNullOrEmpty(cDura))
+            string lDistanceUnit = "km";
+            string lDuree = CurrentData.ContentNode["duree_chaine"].Value;
+            if (string.IsNullOrEmpty(lDuree))
             {
                 // The duration is taken from the first non-empty source: duree_chaine, then
                 // durationStr, then duree.
-                if ((currentData.ContentNode["durationStr"] != null) && !string.IsNullOrEmpty(currentData.ContentNode["durationStr"].Value))
+                if ((CurrentData.ContentNode["durationStr"] != null) && !string.IsNullOrEmpty(CurrentData.ContentNode["durationStr"].Value))
                 {
-                    cDura = currentData.ContentNode["durationStr"].Value;
+                    lDuree = CurrentData.ContentNode["durationStr"].Value;
                 }
                 else
                 {
-                    cDura = currentData.ContentNode["duree"].Value;
+                    lDuree = CurrentData.ContentNode["duree"].Value;
                 }
             }
             // An empty denivele would give just "m"; the check below replaces that with a value
             // computed from the track.
-            string cDeniv = currentData.ContentNode["denivele"].Value + "m";
-            if (string.IsNullOrEmpty(currentData.ContentNode["denivele"].Value.Trim()) && ((pData.MapObject != null) && (pData.MapObject is Track)))
+            string lDenivele = CurrentData.ContentNode["denivele"].Value + "m";
+            if (string.IsNullOrEmpty(CurrentData.ContentNode["denivele"].Value.Trim()) && ((pData.MapObject != null) && (pData.MapObject is Track)))
             {
                 // When no elevation gain is given, the track's altitude range stands in for it.
                 // With a max of 850.4 and a min of 312.9, this gives 538m.
-                cDeniv = Mathf.RoundToInt(((pData.MapObject as Track).maxAltitude - (pData.MapObject as Track).minAltitude)) + "m";
+                lDenivele = Mathf.RoundToInt(((pData.MapObject as Track).maxAltitude - (pData.MapObject as Track).minAltitude)) + "m";
             }
-            cBloc.SetInfos(cDist, cETPUnity, cDura, cDeniv);
+            lInfosRandoBloc.SetInfos(lDistance, lDistanceUnit, lDuree, lDenivele);
             if (pData.Behaviour.MainStyle.InfoExist("bloc_color"))
             {
-                Color color2 = this.CurrentData.Behaviour.MainStyle.GetColor("bloc_color");
-                cBloc.SetColor(new Color(color2.r, color2.g, color2.b, a), cTextBlocColor);
+                Color lColorTemp = CurrentData.Behaviour.MainStyle.GetColor("bloc_color");
+                lInfosRandoBloc.SetColor(new Color(lColorTemp.r, lColorTemp.g, lColorTemp.b, lAlpha), lBlocColor);
             }
-            string cDescription = this.CurrentData.ContentNode["description"].Value;
-            DescriptionBloc bloc6 = base.GetComponentInChildren<DescriptionBloc>();
-            bloc6.SetDescription(cDescription);
-            bloc6.gameObject.SetActive(!string.IsNullOrEmpty(cDescription));
-            TitleAndTextBloc bloc7 = base.transform.Find("Infos/TitleAndTextBloc_Departure").GetComponent<TitleAndTextBloc>();
+            string lDescription = CurrentData.ContentNode["description"].Value;
+            DescriptionBloc lDescriptionBloc = GetComponentInChildren<DescriptionBloc>();
+            lDescriptionBloc.SetDescription(lDescription);
+            lDescriptionBloc.gameObject.SetActive(!string.IsNullOrEmpty(lDescription));
+            TitleAndTextBloc lTitleAndText = transform.Find("Infos/TitleAndTextBloc_Departure").GetComponent<TitleAndTextBloc>();
             // adresse takes precedence over departure when both are present.
-            if (this.CurrentData.ContentNode["adresse"] != null)
+            if (CurrentData.ContentNode["adresse"] != null)
             {
-                bloc7.SetInfos(LanguageManager.GetValue("FicheRando_StartPoint"), this.CurrentData.ContentNode["adresse"].Value);
+                lTitleAndText.SetInfos(LanguageManager.GetValue("FicheRando_StartPoint"), CurrentData.ContentNode["adresse"].Value);
             }
-            else if (this.CurrentData.ContentNode["departure"] != null)
+            else if (CurrentData.ContentNode["departure"] != null)
             {
-                bloc7.SetInfos(LanguageManager.GetValue("FicheRando_StartPoint"), this.CurrentData.ContentNode["departure"].Value);
-            }
-            else
-            {
-                bloc7.gameObject.SetActive(false);
-            }
-            bloc7 = base.transform.Find("Infos/TitleAndTextBloc_City").GetComponent<TitleAndTextBloc>();
-            if (this.CurrentData.ContentNode["city"] != null)
-            {
-                bloc7.SetInfos(LanguageManager.GetValue("FicheRando_City"), this.CurrentData.ContentNode["city"].Value);
+                lTitleAndText.SetInfos(LanguageManager.GetValue("FicheRando_StartPoint"), CurrentData.ContentNode["departure"].Value);
             }
             else
             {
-                bloc7.gameObject.SetActive(false);
+                lTitleAndText.gameObject.SetActive(false);
             }
-            bloc7 = base.transform.Find("Infos/TitleAndTextBloc_Topo").GetComponent<TitleAndTextBloc>();
-            if (this.CurrentData.ContentNode["ref_topoguide"] != null)
+            lTitleAndText = transform.Find("Infos/TitleAndTextBloc_City").GetComponent<TitleAndTextBloc>();
+            if (CurrentData.ContentNode["city"] != null)
             {
-                bloc7.SetInfos(LanguageManager.GetValue("FicheRando_Topo"), this.CurrentData.ContentNode["ref_topoguide"].Value);
+                lTitleAndText.SetInfos(LanguageManager.GetValue("FicheRando_City"), CurrentData.ContentNode["city"].Value);
             }
             else
             {
-                bloc7.gameObject.SetActive(false);
+                lTitleAndText.gameObject.SetActive(false);
             }
-            ImageAndTextGridBloc bloc10 = base.transform.GetComponentInChildren<ImageAndTextGridBloc>();
-            Dictionary<string, Sprite> cBlocs = new Dictionary<string, Sprite>();
-            SimpleJSON.JSONNode node3 = this.CurrentData.ContentNode["labels"];
-            for (int i = 0; i < node3.Count; i++)
+            lTitleAndText = transform.Find("Infos/TitleAndTextBloc_Topo").GetComponent<TitleAndTextBloc>();
+            if (CurrentData.ContentNode["ref_topoguide"] != null)
             {
-                Style style5 = Style.GetStyle((string) node3[i]);
-                if (((style5 != null) && style5.InfoExist("icon")) && style5.InfoExist("text"))
+                lTitleAndText.SetInfos(LanguageManager.GetValue("FicheRando_Topo"), CurrentData.ContentNode["ref_topoguide"].Value);
+            }
+            else
+            {
+                lTitleAndText.gameObject.SetActive(false);
+            }
+            ImageAndTextGridBloc lImageAndTextGrid = transform.GetComponentInChildren<ImageAndTextGridBloc>();
+            Dictionary<string, Sprite> lLabelList = new Dictionary<string, Sprite>();
+            JSONNode lJsonLabels = CurrentData.ContentNode["labels"];
+            for (int i = 0; i < lJsonLabels.Count; i++)
+            {
+                Style lLabelStyle = Style.GetStyle(lJsonLabels[i]);
+                if (((lLabelStyle != null) && lLabelStyle.InfoExist("icon")) && lLabelStyle.InfoExist("text"))
                 {
-                    string str10 = style5.GetString("text");
+                    string lTextLabel = lLabelStyle.GetString("text");
                     // A language-specific text, such as "text-" plus the current language code,
                     // replaces the generic text when the style defines it.
-                    string s = "text-" + LanguageManager.CurrentLanguage;
-                    if (style5.InfoExist(s))
+                    string lLanguageKey = "text-" + LanguageManager.CurrentLanguage;
+                    if (lLabelStyle.InfoExist(lLanguageKey))
                     {
-                        str10 = style5.GetString(s);
+                        lTextLabel = lLabelStyle.GetString(lLanguageKey);
                     }
                     // Two labels with the same text show once, with the last one's icon.
-                    cBlocs[str10] = style5.GetSprite("icon");
+                    lLabelList[lTextLabel] = lLabelStyle.GetSprite("icon");
                 }
             }
-            bloc10.SetInfos(cBlocs);
+            lImageAndTextGrid.SetInfos(lLabelList);
         }
     }
 
@@ -434,26 +432,24 @@ public class FicheRando : MonoBehaviour, IMenu
             // The slide lasts 0.2 seconds. t can overshoot 1 on the last frame; Lerp clamps it,
             // and the assignment after the loop pins the exact end position.
             t = (Time.time - startTime) / 0.2f;
-            this.RectTr.offsetMin = Vector2.Lerp(Vector2.zero, new Vector2(-500f, 0f), t);
-            this.RectTr.offsetMax = Vector2.Lerp(Vector2.zero, new Vector2(-500f, 0f), t);
+            RectTr.offsetMin = Vector2.Lerp(Vector2.zero, new Vector2(-500f, 0f), t);
+            RectTr.offsetMax = Vector2.Lerp(Vector2.zero, new Vector2(-500f, 0f), t);
             yield return null;
         }
-        this.RectTr.offsetMin = new Vector2(-500f, 0f);
-        this.RectTr.offsetMax = new Vector2(-500f, 0f);
+        RectTr.offsetMin = new Vector2(-500f, 0f);
+        RectTr.offsetMax = new Vector2(-500f, 0f);
         // The track and download data are released only after the slide-out finishes, just before
         // the object is destroyed.
-        SimulationModule module = null;
-        if (BaseApplication.GetModule<SimulationModule>(out module))
+        if (BaseApplication.GetModule<SimulationModule>(out SimulationModule lSimulation))
         {
-            module.UnsetTrack(this.CurrentData);
+            lSimulation.UnsetTrack(CurrentData);
         }
-        DownloadModule module2 = null;
-        if (BaseApplication.GetModule<DownloadModule>(out module2))
+        if (BaseApplication.GetModule<DownloadModule>(out DownloadModule lDownload))
         {
-            module2.UnsetData(this.CurrentData);
+            lDownload.UnsetData(CurrentData);
         }
         // The panel destroys itself, so an instance is never reused after closing.
-        UnityEngine.Object.Destroy(base.gameObject);
+        Destroy(gameObject);
         yield return null;
     }
 
@@ -464,12 +460,12 @@ public class FicheRando : MonoBehaviour, IMenu
         while (t < 1f)
         {
             t = (Time.time - startTime) / 0.2f;
-            this.RectTr.offsetMin = Vector2.Lerp(new Vector2(-500f, 0f), Vector2.zero, t);
-            this.RectTr.offsetMax = Vector2.Lerp(new Vector2(-500f, 0f), Vector2.zero, t);
+            RectTr.offsetMin = Vector2.Lerp(new Vector2(-500f, 0f), Vector2.zero, t);
+            RectTr.offsetMax = Vector2.Lerp(new Vector2(-500f, 0f), Vector2.zero, t);
             yield return null;
         }
-        this.RectTr.offsetMin = Vector2.zero;
-        this.RectTr.offsetMax = Vector2.zero;
+        RectTr.offsetMin = Vector2.zero;
+        RectTr.offsetMax = Vector2.zero;
     }
 
     public void Select(DataNode pNode)
