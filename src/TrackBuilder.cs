@@ -372,8 +372,8 @@ public static class TrackBuilder
         lB.size = lLocalMax - lLocalMin;
         lB.center = lLocalMin + ((lLocalMax - lLocalMin) / 2);
 
-        PritetroSelectable lKs = trackGameObject.AddComponent<PritetroSelectable>();
-        lKs.mapObj = pTrack;
+        PritetroSelectable lSelectable = trackGameObject.AddComponent<PritetroSelectable>();
+        lSelectable.mapObj = pTrack;
 
     }
 
@@ -381,9 +381,9 @@ public static class TrackBuilder
     {
         // Two cross products with up give the first segment's direction flattened onto the
         // horizontal plane, used for the end object's rotation.
-        Vector3 rightStart = Vector3.Cross(Vector3.up, (((points[0] - points[1]).normalized)));
-        rightStart = Vector3.Cross(rightStart, Vector3.up);
-        Quaternion t = Quaternion.LookRotation(rightStart);
+        Vector3 lStartDir = Vector3.Cross(Vector3.up, (((points[0] - points[1]).normalized)));
+        lStartDir = Vector3.Cross(lStartDir, Vector3.up);
+        Quaternion lEndRotation = Quaternion.LookRotation(lStartDir);
 
         float lScale = BaseApplication.GetInstance().CoordSystem.Scale;
 
@@ -400,7 +400,7 @@ public static class TrackBuilder
 
             // The end object gets the flat start-facing rotation; the start object keeps its
             // prefab rotation.
-            Transform goEnd = GameObject.Instantiate(v.EndObj.Object, Vector3.zero, t).transform;
+            Transform goEnd = GameObject.Instantiate(v.EndObj.Object, Vector3.zero, lEndRotation).transform;
             goEnd.localScale *= lScale;
             goEnd.position = (points[points.Length - 1] + (Vector3.up * (v.EndObj.Infos.overrideHeight * lScale)));
             checkInfos(trackGameObject, goEnd, v.EndObj.Infos, v.EndObj.move);
@@ -473,7 +473,7 @@ public static class TrackBuilder
                 // flagged for MoveOnTrack.
                 for (int i = 1; i < lNmOfBuilding; i++)
                 {
-                    Vector3 pos = lTu.GetPosOnTrack((float)i / (float)lNmOfBuilding, out Vector3 lDir);
+                    Vector3 pos = lTu.GetPosOnTrack((float)i / lNmOfBuilding, out Vector3 lDir);
                     pos += (Vector3.up * (v.deltaHeight * lScale));
                     Addbuilding(trackGameObject, points, pos, pos + lDir, trackObject,  (i > lNmOfBuilding / 2));
                     trackObject.nbPoints++;
@@ -491,9 +491,9 @@ public static class TrackBuilder
 
         if (info.selectable)
         {
-            PritetroSelectable lKS = trackBuilding.gameObject.AddComponent<PritetroSelectable>();
-            lKS.mapObj = trackGameObject.GetComponent<PritetroSelectable>().mapObj;
-            lKS.OnSelectableClicked = trackGameObject.GetComponent<PritetroSelectable>().OnSelectableClicked;
+            PritetroSelectable lSelectable = trackBuilding.gameObject.AddComponent<PritetroSelectable>();
+            lSelectable.mapObj = trackGameObject.GetComponent<PritetroSelectable>().mapObj;
+            lSelectable.OnSelectableClicked = trackGameObject.GetComponent<PritetroSelectable>().OnSelectableClicked;
 
         }
 
@@ -555,18 +555,18 @@ public static class TrackBuilder
         // Only the first two points are used.
         Vector3 start = points[0];
         Vector3 end = points[1];
-        float pD = (end - start).magnitude;
+        float lLength = (end - start).magnitude;
 
         float lScale = BaseApplication.GetInstance().CoordSystem.Scale;
 
-        GameObject lOne = GameObject.Instantiate(obj,
+        GameObject lLine = GameObject.Instantiate(obj,
             start,
             Quaternion.LookRotation(end - start));
-        lOne.transform.SetParent(trackGameObject.transform);
+        lLine.transform.SetParent(trackGameObject.transform);
         // The depth scale is stretched by the segment length, and only x and y are scaled by the map
         // scale.
-        lOne.transform.localScale = Vector3.Scale(lOne.transform.localScale, new Vector3(1f, 1f, pD));
-        lOne.transform.localScale = new Vector3(lOne.transform.localScale.x * lScale, lOne.transform.localScale.y * lScale, lOne.transform.localScale.z);
+        lLine.transform.localScale = Vector3.Scale(lLine.transform.localScale, new Vector3(1f, 1f, lLength));
+        lLine.transform.localScale = new Vector3(lLine.transform.localScale.x * lScale, lLine.transform.localScale.y * lScale, lLine.transform.localScale.z);
     }
 
     static void SetupOneLineTrackGeometry(GameObject trackGameObject, Vector3[] points, float deltaHeight)
@@ -603,24 +603,24 @@ public static class TrackBuilder
 
         for (int i = 0; i < vertices.Length; i += 3)
         {
-            Vector3 m_normal_normalized;
+            Vector3 lSideNormal;
 
             // Inner points use the average of the two adjacent side normals so the tube joins at
             // corners.
             if (i != 0 && i < vertices.Length - 3)
             {
-                Vector3 new_right_normal = Vector3.Cross(Vector3.up, (points[n] - points[n - 1]).normalized);
-                Vector3 normal = Vector3.Cross(Vector3.up, (points[n + 1] - points[n]).normalized);
+                Vector3 lPrevNormal = Vector3.Cross(Vector3.up, (points[n] - points[n - 1]).normalized);
+                Vector3 lNextNormal = Vector3.Cross(Vector3.up, (points[n + 1] - points[n]).normalized);
 
-                m_normal_normalized = (new_right_normal + normal) * 0.5f;
+                lSideNormal = (lPrevNormal + lNextNormal) * 0.5f;
             }
             else if (i == 0)
             {
-                m_normal_normalized = Vector3.Cross(Vector3.up, (points[n + 1] - points[n]).normalized);
+                lSideNormal = Vector3.Cross(Vector3.up, (points[n + 1] - points[n]).normalized);
             }
             else
             {
-                m_normal_normalized = Vector3.Cross(Vector3.up, (points[n] - points[n - 1]).normalized);
+                lSideNormal = Vector3.Cross(Vector3.up, (points[n] - points[n - 1]).normalized);
             }
 
             // The U coordinate runs from 0 toward 1 across all vertices of the track.
@@ -636,11 +636,11 @@ public static class TrackBuilder
             uvs2[i + 2] = new Vector2(lMin.y, lMax.y);
 
             // The tube half-size is 40 units scaled to map scale.
-            float mVertexDelta = 40 * BaseApplication.GetInstance().CoordSystem.Scale;
+            float lHalfSize = 40 * BaseApplication.GetInstance().CoordSystem.Scale;
 
-            vertices[i] = points[n] + (Vector3.up * mVertexDelta) + (m_normal_normalized * -mVertexDelta);
-            vertices[i + 1] = points[n] + (Vector3.up * mVertexDelta) + (m_normal_normalized * mVertexDelta);
-            vertices[i + 2] = points[n] + (Vector3.down * mVertexDelta);
+            vertices[i] = points[n] + (Vector3.up * lHalfSize) + (lSideNormal * -lHalfSize);
+            vertices[i + 1] = points[n] + (Vector3.up * lHalfSize) + (lSideNormal * lHalfSize);
+            vertices[i + 2] = points[n] + (Vector3.down * lHalfSize);
 
             tangents[i] = vertices[i] - points[n];
             tangents[i + 1] = vertices[i + 1] - points[n];
@@ -727,58 +727,58 @@ public static class TrackBuilder
         lLineTwo.positionCount = rightSide.Length;
         lLineTwo.material = new Material(Resources.Load<Material>("ChairliftLineMat"));
         lTwoGo.transform.localPosition = Vector3.zero;
-        ChairliftLineSize lLtwo = lTwoGo.AddComponent<ChairliftLineSize>();
-        lLtwo.cam = BaseApplication.GetInstance().CameraMgr.transform;
-        lLtwo.Points = points;
+        ChairliftLineSize sizeTwo = lTwoGo.AddComponent<ChairliftLineSize>();
+        sizeTwo.cam = BaseApplication.GetInstance().CameraMgr.transform;
+        sizeTwo.Points = points;
 
         float lHalfWidth = width / 2;
         float lScale = BaseApplication.GetInstance().CoordSystem.Scale;
         for (int i = 0; i < points.Length; i++)
         {
 
-            Vector3 left = Vector3.zero;
+            Vector3 lPrevNormal = Vector3.zero;
 
-            Vector3 right = Vector3.zero;
+            Vector3 lNextNormal = Vector3.zero;
 
             // The side direction comes from the segments on either side; an end point uses only
             // its one segment.
             if (i != 0)
             {
-                left = Vector3.Cross(Vector3.up, (points[i] - points[i - 1]).normalized);
+                lPrevNormal = Vector3.Cross(Vector3.up, (points[i] - points[i - 1]).normalized);
             }
 
             if (i != leftSide.Length - 1)
             {
-                right = Vector3.Cross(Vector3.up, (points[i + 1] - points[i]).normalized);
+                lNextNormal = Vector3.Cross(Vector3.up, (points[i + 1] - points[i]).normalized);
             }
 
-            Vector3 t;
+            Vector3 lSideNormal;
 
             if (i != 0 && i != leftSide.Length - 1)
             {
-                t = (left + right) * 0.5f;
+                lSideNormal = (lPrevNormal + lNextNormal) * 0.5f;
             }
             else
             {
-                t = left + right;
+                lSideNormal = lPrevNormal + lNextNormal;
             }
 
             // End points take the height and width from the start or end object's info, so cables
             // meet those objects.
             if (i == 0 && startInfos != null)
             {
-                leftSide[i] =  points[i]  + (Vector3.up * startInfos.overrideHeight * lScale) - (t * (startInfos.overrideWidth / 2) * lScale);
-                rightSide[i] = points[i]  + (Vector3.up * startInfos.overrideHeight * lScale) + (t * (startInfos.overrideWidth / 2) * lScale);
+                leftSide[i] =  points[i]  + (Vector3.up * startInfos.overrideHeight * lScale) - (lSideNormal * (startInfos.overrideWidth / 2) * lScale);
+                rightSide[i] = points[i]  + (Vector3.up * startInfos.overrideHeight * lScale) + (lSideNormal * (startInfos.overrideWidth / 2) * lScale);
             }
             else if( i == points.Length -1 && endInfos != null)
             {
-                leftSide[i] =  points[i] + (Vector3.up * endInfos.overrideHeight * lScale) - (t * (endInfos.overrideWidth / 2) * lScale);
-                rightSide[i] = points[i]  + (Vector3.up * endInfos.overrideHeight * lScale) + (t * (endInfos.overrideWidth / 2) * lScale);
+                leftSide[i] =  points[i] + (Vector3.up * endInfos.overrideHeight * lScale) - (lSideNormal * (endInfos.overrideWidth / 2) * lScale);
+                rightSide[i] = points[i]  + (Vector3.up * endInfos.overrideHeight * lScale) + (lSideNormal * (endInfos.overrideWidth / 2) * lScale);
             }
             else
             {
-                leftSide[i] =  points[i] + (Vector3.up * deltaHeight * lScale) - (t * lHalfWidth * lScale);
-                rightSide[i] =  points[i] + (Vector3.up * deltaHeight * lScale) + (t * lHalfWidth * lScale);
+                leftSide[i] =  points[i] + (Vector3.up * deltaHeight * lScale) - (lSideNormal * lHalfWidth * lScale);
+                rightSide[i] =  points[i] + (Vector3.up * deltaHeight * lScale) + (lSideNormal * lHalfWidth * lScale);
             }
         }
 
