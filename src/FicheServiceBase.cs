@@ -428,7 +428,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu
         // The map object switches to mode 1 while the fiche is open and back to mode 0 when it
         // closes.
         if (CurrentData.MapObject != null)
-            CurrentData.MapObject.SetMode(1);
+            CurrentData.MapObject.SetMode(MapObject.IdObjectMode.HIGHLIGHT);
     }
 
     IEnumerator IMenu.OnClose()
@@ -446,7 +446,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu
         RectTr.offsetMax = new Vector2(-500, 0);
 
         if (CurrentData.MapObject != null)
-            CurrentData.MapObject.SetMode(0);
+            CurrentData.MapObject.SetMode(MapObject.IdObjectMode.NORMAL);
 
         // The menu destroys its own GameObject after the slide out, so it cannot be reopened after
         // OnClose.

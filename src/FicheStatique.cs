@@ -52,7 +52,7 @@ public class FicheStatique : MonoBehaviour, IMenu
     public IEnumerator OnOpen()
     {
         if (CurrentData.MapObject != null)
-            CurrentData.MapObject.SetMode(1);
+            CurrentData.MapObject.SetMode(MapObject.IdObjectMode.HIGHLIGHT);
 
         // The page is built only on open, sized to the rect as it is at that moment, and OnOpen
         // does not finish until Init completes. There is no slide in, unlike the slide out in
@@ -79,7 +79,7 @@ public class FicheStatique : MonoBehaviour, IMenu
         RectTr.offsetMax = new Vector2(-500, 0);
 
         if (CurrentData.MapObject != null)
-            CurrentData.MapObject.SetMode(0);
+            CurrentData.MapObject.SetMode(MapObject.IdObjectMode.NORMAL);
 
         if (gameObject != null)
             Destroy(gameObject);

@@ -87,7 +87,7 @@ public abstract class MapObject
                     return;
             }
             lObject.Build(lGeometry["coordinates"]);
-            lObject.ApplyMode(0);
+            lObject.ApplyMode((int)IdObjectMode.NORMAL);
             mObjectsByUrl[pNode.Url] = lObject;
         }
         pNode.MapObject = lObject;

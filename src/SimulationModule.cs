@@ -44,7 +44,7 @@ public class SimulationModule : MonoBehaviour, IModule
         {
             Stop();
 
-            mCurrentData.MapObject.SetMode(0);
+            mCurrentData.MapObject.SetMode(MapObject.IdObjectMode.NORMAL);
             Deactivate();
         }
     }
@@ -67,7 +67,7 @@ public class SimulationModule : MonoBehaviour, IModule
 
         mProfil.Show();
 
-        mCurrentData.MapObject.SetMode(1);
+        mCurrentData.MapObject.SetMode(MapObject.IdObjectMode.HIGHLIGHT);
 
         Activate();
 
@@ -203,7 +203,7 @@ public class SimulationModule : MonoBehaviour, IModule
 
         isPlaying = false;
 
-        mCurrentData.MapObject.SetMode(1);
+        mCurrentData.MapObject.SetMode(MapObject.IdObjectMode.HIGHLIGHT);
 
 
         animationFrac = 0;
@@ -286,7 +286,7 @@ public class SimulationModule : MonoBehaviour, IModule
         }
 
         walker = Instantiate(Resources.Load<GameObject>(lSimulationObject)).transform;
-        walker.localScale = Vector3.one * 1;
+        walker.localScale = Vector3.one;
 
         walker.SetParent(transform);
         walker.SetAsFirstSibling();
@@ -446,7 +446,7 @@ public class SimulationModule : MonoBehaviour, IModule
             // The camera target is placed ahead of the walker, by the distance travelled in 240
             // seconds at the current speed, so that the direction between the two points smooths
             // out sharp bends.
-            float saveFrac = animationFrac + this.speedInMeterPerSecond * 4 * 60 * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime;
+            float saveFrac = animationFrac + speedInMeterPerSecond * 4 * 60 * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime;
             walker_camera.position = mTrackUse.GetPosOnTrack(saveFrac, out lOrientation);
 
 
@@ -460,20 +460,20 @@ public class SimulationModule : MonoBehaviour, IModule
             // The camera sits viewDistance behind the walker and is raised by tan(32°) times
             // viewDistance; at factor 1 with Scale 1 that is 300 units back and about 187 units
             // up.
-            Vector3 savePos = walker.position - dire.normalized * viewDistance;
+            Vector3 lFollowPos = walker.position - dire.normalized * viewDistance;
 
             float angle = 32;
 
             float addY = Mathf.Tan(angle * Mathf.Deg2Rad) * viewDistance;
 
-            savePos.y += addY;
+            lFollowPos.y += addY;
 
             cam.follow_LookPosition = walker.position + dire.normalized * lookAtDistance;
-            cam.follow_Position = savePos;
+            cam.follow_Position = lFollowPos;
 
             // Advances by the speed divided by the track length per second; for example 80 units/s
             // on an 8000-unit track adds 0.01 per second.
-            animationFrac += this.speedInMeterPerSecond * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime;
+            animationFrac += speedInMeterPerSecond * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime;
 
             lSavePosition = walker_camera.position;
         }
@@ -488,7 +488,7 @@ public class SimulationModule : MonoBehaviour, IModule
 
         // Stops only once the fraction is two frames' worth of movement beyond 1, so the end of
         // the track is still reached. A forced placement never stops playback.
-        if (animationFrac > 1f + (this.speedInMeterPerSecond) * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime * 2 && !force)
+        if (animationFrac > 1f + speedInMeterPerSecond * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime * 2 && !force)
         {
             Stop();
         }
@@ -508,7 +508,7 @@ public class SimulationModule : MonoBehaviour, IModule
             walker.LookAt(walker.position + lOrientation);
             walker.rotation = Quaternion.Lerp(lSaveRot, walker.rotation, 0.1f);
 
-            float saveFrac = animationFrac + this.speedInMeterPerSecond * 4 * 60 * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime;
+            float saveFrac = animationFrac + speedInMeterPerSecond * 4 * 60 * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime;
             walker_camera.position = mTrackUse.GetPosOnTrack(saveFrac, out lOrientation);
 
 
@@ -519,16 +519,16 @@ public class SimulationModule : MonoBehaviour, IModule
 
             Vector3 dire = walker_camera.position - walker.position;
 
-            Vector3 savePos = walker.position - dire.normalized * viewDistance;
+            Vector3 lFollowPos = walker.position - dire.normalized * viewDistance;
 
             float angle = 32;
 
 
             float addY = Mathf.Tan(angle * Mathf.Deg2Rad) * viewDistance;
-            savePos.y += addY;
+            lFollowPos.y += addY;
 
             cam.follow_LookPosition = walker.position + dire.normalized * lookAtDistance;
-            cam.follow_Position = savePos;
+            cam.follow_Position = lFollowPos;
 
             lSavePosition = walker_camera.position;
             // While scrubbing, a smooth factor of 1 lets the camera keep up with jumps of the
@@ -546,7 +546,7 @@ public class SimulationModule : MonoBehaviour, IModule
         }
 
 
-        if (animationFrac > 1f + (this.speedInMeterPerSecond) * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime * 2)
+        if (animationFrac > 1f + speedInMeterPerSecond * (1f / mTrackUse.TotalLength) * Time.smoothDeltaTime * 2)
         {
             Stop();
         }
