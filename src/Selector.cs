@@ -13,7 +13,7 @@ public class Selector : MonoBehaviour
     float animationFrac;
     [SerializeField]
     float totalLength;
-    List<float> dummySegLengths = new List<float>();
+    List<float> segLengths = new List<float>();
 
     [SerializeField]
     TrailRenderer lTrail;
@@ -43,7 +43,7 @@ public class Selector : MonoBehaviour
         // Holds the cumulative length up to the end of each segment, so points
         // (0,0,0),(3,0,0),(3,4,0) give [3, 7]; a track needs at least two points or the lookup
         // below fails.
-        dummySegLengths.Clear();
+        segLengths.Clear();
         try
         {
             // A missing or unreadable height key leaves the lift at zero rather than stopping
@@ -64,12 +64,12 @@ public class Selector : MonoBehaviour
         for (int i = 1; i < track.Length; i++)
         {
             lTotLength += (track[i] - track[i - 1]).magnitude;
-            dummySegLengths.Add(lTotLength);
+            segLengths.Add(lTotLength);
         }
 
         // The last cumulative length is the whole track length that the fraction is scaled
         // against.
-        totalLength = dummySegLengths[dummySegLengths.Count - 1];
+        totalLength = segLengths[segLengths.Count - 1];
 
         lTrail = GetComponentInChildren<TrailRenderer>();
       
@@ -133,24 +133,24 @@ public class Selector : MonoBehaviour
     Vector3 GetPosOnTrack(float perc,out Vector3 forward)
     {
         int lS = GetSeg(perc);
-        float lPercFraq = perc * totalLength;
+        float lSegFrac = perc * totalLength;
 
         if (lS > 0)
 
         {
-            lPercFraq -= dummySegLengths[lS - 1];
-            lPercFraq /= dummySegLengths[lS] - dummySegLengths[lS - 1];
+            lSegFrac -= segLengths[lS - 1];
+            lSegFrac /= segLengths[lS] - segLengths[lS - 1];
         }
-        else if (dummySegLengths[0] > 0)
+        else if (segLengths[0] > 0)
         {
-            lPercFraq /= dummySegLengths[0];
+            lSegFrac /= segLengths[0];
         }
         // For a fraction past 1, GetSeg clamps the segment while the local fraction exceeds 1, so
         // Lerp holds at the last point.
         Vector3 lP = track[lS];
         Vector3 lD = track[lS + 1];
         forward = (lD - lP).normalized;
-        return Vector3.Lerp(lP, lD, lPercFraq) + (Vector3.up * deltaHeight);
+        return Vector3.Lerp(lP, lD, lSegFrac) + (Vector3.up * deltaHeight);
 
     }
 
@@ -160,15 +160,15 @@ public class Selector : MonoBehaviour
     /// </summary>
     int GetSeg( float t)
     {
-        if(dummySegLengths != null && dummySegLengths.Count > 0)
+        if(segLengths != null && segLengths.Count > 0)
         {
             t = Mathf.Clamp(t, 0f, 1f);
-            float lDist = dummySegLengths[dummySegLengths.Count -1];
-            float lPerc = t * lDist;
+            float lDist = segLengths[segLengths.Count -1];
+            float lDistance = t * lDist;
 
             int lRes = 0;
 
-            while (lPerc > dummySegLengths[lRes])
+            while (lDistance > segLengths[lRes])
             {
                 lRes++;
             }
