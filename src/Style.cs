@@ -294,8 +294,7 @@ public class Style
         try
         {
 
-            string lRef = "";
-            lRef = "ProfilElevation";
+            string lRef = "ProfilElevation";
 
             Style lStyle;
             GameObject lPrefab;
@@ -426,7 +425,7 @@ public class Style
     /// <returns></returns>
     public Color GetColor(string pJSonTag)
     {
-        return GetInfo(node => { return Utils.Str2Color(node[pJSonTag].Value); }, pJSonTag); ;
+        return GetInfo(node => { return Utils.Str2Color(node[pJSonTag].Value); }, pJSonTag);
     }
 
     /// <summary>
@@ -540,19 +539,19 @@ public class Style
     /// <returns></returns>
     public List<int> GetIntArray(string pJSonTag)
     {
-        List<int> strings = null;
+        List<int> ints = null;
         JSONNode array = GetValue(pJSonTag);
 
         if (array != null)
         {
             JSONNode.ValueEnumerator values = array.Values;
-            strings = new List<int>();
+            ints = new List<int>();
             while (values.MoveNext())
             {
-                strings.Add(values.Current.AsInt);
+                ints.Add(values.Current.AsInt);
             }
         }
-        return strings;
+        return ints;
     }
 
     /// <summary>
@@ -886,7 +885,7 @@ public class Style
             // A null list leaves the current style untouched.
             if (styles != null)
             {
-                int id = 0;
+                int fontStyle = 0;
 
                 if (isTextMeshPro)
                 {
@@ -929,19 +928,19 @@ public class Style
                         switch (val)
                         {
                             case "bold":
-                                id+= 1;
+                                fontStyle+= 1;
                                 break;
                             case "italic":
-                                id+=2;
+                                fontStyle+=2;
                                 break;
                             case "normal":
                             default:
-                                id = 0;
+                                fontStyle = 0;
                                 break;
 
                         }
                     }
-                    txt.fontStyle = (FontStyle)id;
+                    txt.fontStyle = (FontStyle)fontStyle;
                 }
             }
         }
