@@ -35,7 +35,7 @@ public class POVModule : MonoBehaviour, IModule
             File.Create(filepath).Dispose();
         }
         // Computed positions are rebuilt on every Setup; only overrides come from disk.
-        camPositions = new Dictionary<int, Dictionary<string, Vector3>> { };
+        camPositions = new Dictionary<int, Dictionary<string, Vector3>>();
         //Retrieve all custom camera positions ( Overrided in POV Mode )
         ReadOverrides();
 
@@ -58,7 +58,7 @@ public class POVModule : MonoBehaviour, IModule
             }
         }
         //Re instance last camera angle value
-        mCamMng.transform.eulerAngles = new Vector3(mCamMng.transform.eulerAngles.x, lastCamAngle, mCamMng.transform.eulerAngles.z); ;
+        mCamMng.transform.eulerAngles = new Vector3(mCamMng.transform.eulerAngles.x, lastCamAngle, mCamMng.transform.eulerAngles.z);
 
         yield return null;
     }
@@ -137,7 +137,7 @@ public class POVModule : MonoBehaviour, IModule
         }
     }
 
-    public void OverrideAndSavePosForURL(string url, Vector3 newGpsCoords)
+    public void OverrideAndSavePosForURL(string url, Vector3 newCamPos)
     {
         // A null or empty URL is stored as "/" so that the root page has a key.
         if (string.IsNullOrEmpty(url))
@@ -148,17 +148,17 @@ public class POVModule : MonoBehaviour, IModule
         int camrotation = GetCamRotation();
         if (!camPositionsOverides.ContainsKey(camrotation))
         {
-            camPositionsOverides.Add(camrotation, new Dictionary<string, Vector3> { { url, newGpsCoords } });
+            camPositionsOverides.Add(camrotation, new Dictionary<string, Vector3> { { url, newCamPos } });
         }
         else
         {
             if (camPositionsOverides[camrotation].ContainsKey(url))
             {
-                camPositionsOverides[camrotation][url] = newGpsCoords;
+                camPositionsOverides[camrotation][url] = newCamPos;
             }
             else
             {
-                camPositionsOverides[camrotation].Add(url, newGpsCoords);
+                camPositionsOverides[camrotation].Add(url, newCamPos);
             }
         }
 
@@ -242,23 +242,23 @@ public class POVModule : MonoBehaviour, IModule
             {
                 while (lReader.Peek() >= 0)
                 {
-                    string[] lLine;
+                    string[] lFields;
                     string lUrl;
                     Vector3 newpos;
-                    string lgpsSplit;
+                    string lLine;
                     int lCamRotation;
-                    lgpsSplit = lReader.ReadLine().Trim();
-                    if (lgpsSplit.Length > 0)
+                    lLine = lReader.ReadLine().Trim();
+                    if (lLine.Length > 0)
                     {
                         lCamRotation = 0;
-                        if(lgpsSplit.Split(null).Length == 5)
+                        if(lLine.Split(null).Length == 5)
                         {
-                            lCamRotation = int.Parse(lgpsSplit.Split(null)[4]);
+                            lCamRotation = int.Parse(lLine.Split(null)[4]);
                         }
 
-                        lLine = lgpsSplit.Split(null);
-                        lUrl = lLine[0].Trim();
-                        newpos = new Vector3(float.Parse( lLine[1].Trim() ), float.Parse(lLine[2].Trim()), float.Parse(lLine[3].Trim()));
+                        lFields = lLine.Split(null);
+                        lUrl = lFields[0].Trim();
+                        newpos = new Vector3(float.Parse( lFields[1].Trim() ), float.Parse(lFields[2].Trim()), float.Parse(lFields[3].Trim()));
                         
                         if (!overrideList.ContainsKey(lCamRotation))
                         {
