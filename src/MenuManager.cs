@@ -65,8 +65,7 @@ public abstract class MenuManager : MonoBehaviour
     private void Start()
     {
 
-        GameObject trash = new GameObject("Trash");
-        Trash = trash.transform;
+        Trash = new GameObject("Trash").transform;
     }
     protected void Update()
     {
@@ -95,14 +94,11 @@ public abstract class MenuManager : MonoBehaviour
         if (Utils.IsPointerOverUIObject())
             return;
 
-        Vector3 pos1 = pPosition;
-        
-
-        Ray ray = BaseApplication.GetInstance().CameraMgr.ScreenPointToRay(pos1);
+        Ray ray = BaseApplication.GetInstance().CameraMgr.ScreenPointToRay(pPosition);
 
         // The origin is pulled back 10 units so RaycastAll also catches colliders very close to
-        // the camera. Line 95 restores it because the same ray is reused for the terrain raycast
-        // and zone selection.
+        // the camera. The line after RaycastAll restores it because the same ray is reused for the
+        // terrain raycast and zone selection.
         ray.origin += -ray.direction*10;
         RaycastHit[] hits = Physics.RaycastAll(ray);
         List<MapObject> listPoints = new List<MapObject>(); 
