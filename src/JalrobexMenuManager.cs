@@ -24,7 +24,7 @@ public class JalrobexMenuManager : MenuManager
     private Image Credits = null;
     private Image VIP = null;
     private Button PartnerButton = null;
-    private UIOnOffToggle SeasonToggl = null;
+    private UIOnOffToggle SeasonToggle = null;
     private Button MapButton = null;
 
     public RectTransform ButtonsZone;
@@ -45,14 +45,14 @@ public class JalrobexMenuManager : MenuManager
     public float MaxHeightForPannel
     {
         get {
-            float height = Screen.height;
-            height -= navigation.GetComponent<RectTransform>().rect.height;
+            float lHeight = Screen.height;
+            lHeight -= navigation.GetComponent<RectTransform>().rect.height;
             if (ButtonsZone.gameObject.activeSelf)
             {
-                height -= ButtonsZone.rect.height;
+                lHeight -= ButtonsZone.rect.height;
             }
-            height -= header.GetComponent<RectTransform>().rect.height;
-            return height;
+            lHeight -= header.GetComponent<RectTransform>().rect.height;
+            return lHeight;
         }
     }
 
@@ -167,13 +167,13 @@ public class JalrobexMenuManager : MenuManager
             }
         }
         BaseApplication.GetInstance().Disp3D.HideAllExcept(dataToShow, null);
-        BaseApplication.GetInstance().Disp3D.ShowData(dataToShow, (string)null);
+        BaseApplication.GetInstance().Disp3D.ShowData(dataToShow, null);
     }
 
     /// <summary>
     /// Move the camera to view the object bases on the datanode infos.
     /// </summary>
-    private void MoveCameraToViewSelection(String url)
+    private void MoveCameraToViewSelection(string url)
     {
         DataNode node = DataManager.GetInstance().GetNode(url);
         CameraManager CamMg = BaseApplication.GetInstance().CameraMgr;
@@ -185,10 +185,10 @@ public class JalrobexMenuManager : MenuManager
         }
     }
 
-    private void SeasonToggl_ValueChanged(System.Object sender, System.EventArgs e)
+    private void SeasonToggle_ValueChanged(object sender, EventArgs e)
     {
-        Season.selectedSeason = SeasonToggl.IsOn ? SeasonEnum.WINTER : SeasonEnum.SUMMER;
-        BaseApplication.GetInstance().WorldMng.SetMode(SeasonToggl.IsOn ? 3 : 2);
+        Season.selectedSeason = SeasonToggle.IsOn ? SeasonEnum.WINTER : SeasonEnum.SUMMER;
+        BaseApplication.GetInstance().WorldMng.SetMode(SeasonToggle.IsOn ? 3 : 2);
         UpdateLogoWithSeason();
         // Going home afterwards hides the 3D data of the season just left.
         NavigateTo("/");
@@ -214,7 +214,7 @@ public class JalrobexMenuManager : MenuManager
             yield break;
         }
         // Whether home was showing before this navigation; the slide only runs when that changes.
-        bool hasChanged = home.activeSelf;
+        bool wasActive = home.activeSelf;
         bool active = url == "/";
         if (active)
         {
@@ -224,7 +224,7 @@ public class JalrobexMenuManager : MenuManager
             SimpleListMenu.ClearSavePosition();
         }
 
-        if (hasChanged != active)
+        if (wasActive != active)
         {
             RectTransform rt = home.GetComponent<RectTransform>();
             rt.anchoredPosition3D = Vector3.zero;
@@ -242,7 +242,7 @@ public class JalrobexMenuManager : MenuManager
         }
         home.SetActive(active);
     }
-    private IEnumerator UpdateTabs(String url)
+    private IEnumerator UpdateTabs(string url)
     {
         // The second OrderByDescending is the main key and, being stable, keeps the first as
         // tie-break: active tabs first, each group with the selected season first.
@@ -258,10 +258,10 @@ public class JalrobexMenuManager : MenuManager
 
     private TabControl CreateTab(DataNode pNode, string pLanguage)
     {
-        TabControl tabs = Utils.CreateObjectWithComponent<TabControl>("TabControl");
+        TabControl tab = Utils.CreateObjectWithComponent<TabControl>("TabControl");
 
-        tabs.Init(pNode, pLanguage, this);
-        return tabs;
+        tab.Init(pNode, pLanguage, this);
+        return tab;
     }
 
     public void FakeBack()
@@ -294,7 +294,7 @@ public class JalrobexMenuManager : MenuManager
         Credits = transform.Find("Home/Credits").GetComponent<Image>();
         VIP = transform.Find("Home/VIP").GetComponent<Image>();
         PartnerButton = transform.Find("Home/Partners").GetComponent<Button>();
-        SeasonToggl = transform.Find("Home/SeasonToggle").GetComponent<UIOnOffToggle>();
+        SeasonToggle = transform.Find("Home/SeasonToggle").GetComponent<UIOnOffToggle>();
     }
 
     /// <summary>
@@ -315,7 +315,7 @@ public class JalrobexMenuManager : MenuManager
 
         navigation.transform.Find("BackButton").GetComponent<Button>().onClick.AddListener(delegate { GoBack(); });
 
-        SeasonToggl.ValueChanged += SeasonToggl_ValueChanged;
+        SeasonToggle.ValueChanged += SeasonToggle_ValueChanged;
 
         SetStyles();
 
@@ -328,7 +328,7 @@ public class JalrobexMenuManager : MenuManager
         // The season toggle is hidden unless both seasons have pages in the current language.
         if (ete == null || ete.Children.Count == 0 || hiver == null || hiver.Children.Count == 0)
         {
-            SeasonToggl.gameObject.SetActive(false);
+            SeasonToggle.gameObject.SetActive(false);
         }
 
         List<string> languages = ConfigurationManager.GetLanguages();
@@ -425,7 +425,7 @@ public class JalrobexMenuManager : MenuManager
             navigation.transform.Find("HomeButton/Text").GetComponent<Text>().color = itemColor;
             navigation.transform.Find("BackButton/Text").GetComponent<Text>().color = itemColor;
         }
-        height = ((Screen.currentResolution.height - 100));
+        height = Screen.currentResolution.height - 100;
 
         if (headerStyle.InfoExist("header"))
         {
@@ -518,7 +518,7 @@ public class JalrobexMenuManager : MenuManager
 
         if (headerStyle.InfoExist("toggleColor"))
         {
-            SeasonToggl.handle.color = headerStyle.GetColor("toggleColor");
+            SeasonToggle.handle.color = headerStyle.GetColor("toggleColor");
         }
 
         Image UIItem = navigation.transform.Find("HomeButton/Image").GetComponent<Image>();
