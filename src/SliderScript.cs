@@ -17,8 +17,8 @@ public class SliderScript : MonoBehaviour
         slider = GetComponent<Slider>();
         // Requires scene objects named "Altitude" and "Distance" with Text components; if they are
         // missing, Awake throws.
-        altitudeLabel = GameObject.Find("Altitude").gameObject.GetComponent<Text>();
-        distanceLabel = GameObject.Find("Distance").gameObject.GetComponent<Text>();
+        altitudeLabel = GameObject.Find("Altitude").GetComponent<Text>();
+        distanceLabel = GameObject.Find("Distance").GetComponent<Text>();
         // The slider starts hidden until playback begins.
         hideSlider();
     }

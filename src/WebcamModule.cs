@@ -30,7 +30,7 @@ public class WebcamModule : MonoBehaviour, IModule
         var webCamNode = DataManager.GetInstance().GetNode("webcams");
         if(webCamNode != null && webCamNode.Children.Count > 0)
         {
-            float lScale = ((float)Screen.currentResolution.width) / 1920f;
+            float lScale = Screen.currentResolution.width / 1920f;
             var lBtnGO = new GameObject("Webcams");
             // Layer 5 is Unity's built-in UI layer.
             lBtnGO.layer = 5;

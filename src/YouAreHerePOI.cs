@@ -32,7 +32,7 @@ public class YouAreHerePOI : MonoBehaviour, IModule
     {
         cam = BaseApplication.GetInstance().CameraMgr.GetCamera();
 
-        float scale = ((float)Screen.currentResolution.width) / 1920f;
+        float scale = Screen.currentResolution.width / 1920f;
 
         farSizeFactor *= scale;
         GameObject lGo = Instantiate(Resources.Load<GameObject>("Here"));
@@ -57,7 +57,7 @@ public class YouAreHerePOI : MonoBehaviour, IModule
         Vector3 dirRight = cam.transform.right * 44;
 
         Vector3 pos = this.transform.position + direction;
-        this.transform.LookAt(new Vector3(pos.x, pos.y, pos.z));
+        this.transform.LookAt(pos);
 
         // The scale is reset each frame before shrinking, so the division below never accumulates
         // from frame to frame.
