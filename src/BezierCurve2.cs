@@ -36,7 +36,7 @@ public class BezierCurve2 : MonoBehaviour
         }
             
 
-        List<Vector2> array = new List<Vector2>();
+        List<Vector2> curvePoints = new List<Vector2>();
 
         List<Vector2> controlsInPairs= new List<Vector2>();
 
@@ -68,18 +68,18 @@ public class BezierCurve2 : MonoBehaviour
                 // t runs from 0 up to but not including 1, so each segment leaves out its own end
                 // point. The last point of the whole curve is never produced.
                 for (float j = 0; j < 1; j += detail) {
-                    array.Add(quadBezier(A, B, C, j));
+                    curvePoints.Add(quadBezier(A, B, C, j));
                 }
             }
             // Quand on est à un milieu
             else {
                 D = controlsInPairs[i + 3];
                 for (float j = 0; j < 1; j += detail) {
-                    array.Add(cubicBezier(A, B, C, D, j));
+                    curvePoints.Add(cubicBezier(A, B, C, D, j));
                 }
             }
         }
-        return array;
+        return curvePoints;
     }
 
     public static Vector2 cubicBezier(Vector2 p1, Vector2 p2, Vector2 p3, Vector2 p4, float t)

@@ -363,15 +363,15 @@ public class FicheServiceBase : MonoBehaviour, IMenu
         if (CurrentData.ContentNode[cMailTag] != null)
             lMail = CurrentData.ContentNode[cMailTag];
 
-        string swebsite = "";
+        string lWebsite = "";
         if (CurrentData.ContentNode[cWebTag] != null)
-            swebsite = CurrentData.ContentNode[cWebTag];
+            lWebsite = CurrentData.ContentNode[cWebTag];
 
         string lPhone = "";
         if (CurrentData.ContentNode[cPhoneTag] != null)
             lPhone = CurrentData.ContentNode[cPhoneTag];
 
-        ContactInfos lContactInfos = new ContactInfos(lAddress, lMail, swebsite, lPhone);
+        ContactInfos lContactInfos = new ContactInfos(lAddress, lMail, lWebsite, lPhone);
 
         List<string> lLanguages = new List<string>();
         if (CurrentData.ContentNode[cLanguageTag] != null)

@@ -71,18 +71,18 @@ public class OpenCloseListMenu : SimpleListMenu
             {
                 // When the filter is on, an item stays visible only if the module knows it and
                 // reports it open. Unknown items are hidden.
-                bool lPassFunctionnality = false;
+                bool lShown = false;
                 OpenCloseModule lModule;
                 bool lOpen;
                 if (BaseApplication.GetModule(out lModule) && lModule.GetInfoIfExists(item.CurrentData.ContentNode["id"], out lOpen))
-                    lPassFunctionnality = lOpen;
+                    lShown = lOpen;
 
-                item.RectTr.gameObject.SetActive(lPassFunctionnality);
+                item.RectTr.gameObject.SetActive(lShown);
                 // Only items with a map object are passed to the 3D display show and hide lists.
                 if (item.CurrentData.MapObject != null)
                 {
 
-                    if (lPassFunctionnality)
+                    if (lShown)
                     {
                         lShow.Add(item.CurrentData);
                     }

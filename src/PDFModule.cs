@@ -35,7 +35,7 @@ public class PDFModule : MonoBehaviour, IModule {
             Transform homePanel = lMenuMgr.transform.Find("Home");
             var pdfButton = (Instantiate(Resources.Load("MapButton"), homePanel) as GameObject).GetComponent<Button>();
 
-            Transform seasonToggleCopy = homePanel.Find("SeasonToggle");
+            Transform seasonToggle = homePanel.Find("SeasonToggle");
 
             // Without a "MapButton" style entry there is no map to open, so the button is kept but
             // hidden.
@@ -71,7 +71,7 @@ public class PDFModule : MonoBehaviour, IModule {
                     pdfButton.GetComponentInChildren<Text>().color = new Color(1f - lStyle.GetColor("partners-color").r, 1f - lStyle.GetColor("partners-color").g, 1f - lStyle.GetColor("partners-color").b, 1f);
                 }
 
-                RectTransform seasonBtnRT = seasonToggleCopy.GetComponent<RectTransform>();
+                RectTransform seasonBtnRT = seasonToggle.GetComponent<RectTransform>();
                 // The season toggle moves down 35 units to make room for the map button, and only
                 // when that button is shown.
                 seasonBtnRT.localPosition = new Vector2(seasonBtnRT.localPosition.x, seasonBtnRT.localPosition.y - 35f);

@@ -3,17 +3,17 @@ using UnityEngine;
 public class RotationLoader : MonoBehaviour
 {
     #region private methods
-    private float lastRotation;
+    private float lastRotationTime;
     // Update is called once per frame
     void Update()
     {
         // Steps 30 degrees clockwise every 0.1 s, so a full turn takes at least 1.2 s.
-        if (Time.time - lastRotation > 0.1f)
+        if (Time.time - lastRotationTime > 0.1f)
         {
             Vector3 vect3 = transform.localEulerAngles;
             vect3.z -= 30;
             transform.localEulerAngles = vect3;
-            lastRotation = Time.time;
+            lastRotationTime = Time.time;
         }
     }
     #endregion

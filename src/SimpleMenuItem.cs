@@ -180,12 +180,12 @@ public class SimpleMenuItem : MonoBehaviour, IMenu
             lColor = currentStyle.GetColor("highlight_color");
         }
 
-        var lButtonStyle = GetComponent<Button>().colors;
-        lButtonStyle.normalColor = lColor;
-        lButtonStyle.highlightedColor = lColor;
-        lButtonStyle.pressedColor = lColor;
-        lButtonStyle.selectedColor = lColor;
-        GetComponent<Button>().colors = lButtonStyle;
+        var lColors = GetComponent<Button>().colors;
+        lColors.normalColor = lColor;
+        lColors.highlightedColor = lColor;
+        lColors.pressedColor = lColor;
+        lColors.selectedColor = lColor;
+        GetComponent<Button>().colors = lColors;
 
         if (CurrentData.MapObject != null)
         {
