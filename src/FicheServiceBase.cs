@@ -77,7 +77,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu
         {
             color = Style.GetStyle("default").GetColor("Fiche_background_color");
             if (Style.GetStyle("default").InfoExist("Fiche_text_color"))
-                this.TextColor = Style.GetStyle("default").GetColor("Fiche_text_color");
+                TextColor = Style.GetStyle("default").GetColor("Fiche_text_color");
             if (pData.Behaviour.MainStyle.InfoExist("Fiche_textBloc_color"))
                 TextBlocColor = pData.Behaviour.MainStyle.GetColor("Fiche_textBloc_color");
 

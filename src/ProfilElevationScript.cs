@@ -24,12 +24,12 @@ public class ProfilElevationScript : MonoBehaviour
 
     private float[] mAltitudes;
 
-	public float GetAltitude(int mIndex)
+	public float GetAltitude(int pIndex)
 	{
 		// The index is clamped, so out-of-range requests return the first or last altitude. This
 		// expects a profile to have been set.
-		mIndex = Mathf.Clamp(mIndex, 0, mAltitudes.Length - 1);
-		return mAltitudes[mIndex];
+		pIndex = Mathf.Clamp(pIndex, 0, mAltitudes.Length - 1);
+		return mAltitudes[pIndex];
 	}
     public void Hide() 
 	{
@@ -188,7 +188,7 @@ public class ProfilElevationScript : MonoBehaviour
 		lRT.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 1240f);
 		lRT.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 123f);
 
-		lRT.transform.localScale = Vector3.one * lFactor;
+		lRT.localScale = Vector3.one * lFactor;
 
 		m_Chart = lGO.AddComponent<Kalkin.ShaderChart>();
 		m_Chart.m_Material = m_CurveMaterial;
@@ -203,10 +203,10 @@ public class ProfilElevationScript : MonoBehaviour
 
 		m_Image = lFrame.GetComponent<Image>(); 
 
-        Style lChart = Style.GetStyle("ProfilElevation");
-        m_CurveMaterial.SetColor("_CurveColor", lChart.GetColor("profil-line-color"));
-		m_CurveMaterial.SetColor("_BottomColorA", lChart.GetColor("bottomColorA"));
-		m_CurveMaterial.SetColor("_BottomColorB", lChart.GetColor("bottomColorB"));
+        Style lStyle = Style.GetStyle("ProfilElevation");
+        m_CurveMaterial.SetColor("_CurveColor", lStyle.GetColor("profil-line-color"));
+		m_CurveMaterial.SetColor("_BottomColorA", lStyle.GetColor("bottomColorA"));
+		m_CurveMaterial.SetColor("_BottomColorB", lStyle.GetColor("bottomColorB"));
         Rect lRect = m_Image.GetPixelAdjustedRect();
 		// The shader gets both the texel size and the pixel size of the frame.
 		m_CurveMaterial.SetVector("_ImageTexelSize", new Vector4(1f / lRect.width, 1f / lRect.height, lRect.width, lRect.height));

@@ -273,11 +273,11 @@ public class TabControl : MonoBehaviour
             {                
                 if (IsSticky)
                 {
-                    this.JalrobexMenu.NavigateTo(mCurrentUrl);
+                    JalrobexMenu.NavigateTo(mCurrentUrl);
                 }
                 else
                 {
-                    this.JalrobexMenu.NavigateTo(RefData.Url);
+                    JalrobexMenu.NavigateTo(RefData.Url);
                 }
             });
     }

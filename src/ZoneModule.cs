@@ -60,9 +60,9 @@ public class ZoneModule : MonoBehaviour, IModule
         {
             return new DataNode[0];
         }
-        return mZones.Select(lZone => new { lZone.Data, lDistance = HorizontalDistance(pPoint, lZone.Polygon) })
-            .Where(lZone => (pMaxDistance <= 0 || lZone.lDistance <= pMaxDistance) && (!pInsideOnly || lZone.lDistance == 0))
-            .OrderBy(lZone => lZone.lDistance).Select(lZone => lZone.Data).ToArray();
+        return mZones.Select(lZone => new { lZone.Data, Distance = HorizontalDistance(pPoint, lZone.Polygon) })
+            .Where(lZone => (pMaxDistance <= 0 || lZone.Distance <= pMaxDistance) && (!pInsideOnly || lZone.Distance == 0))
+            .OrderBy(lZone => lZone.Distance).Select(lZone => lZone.Data).ToArray();
     }
     #endregion
 
